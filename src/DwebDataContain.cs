@@ -82,13 +82,13 @@ public class FourDwebItem
         // A count of zero leaves the stored total for the current model type unchanged.
         if (counti != 0)
         {
-            if (GloabalDataManager.dagwWebCount.ContainsKey(GloabalDataManager.dageModelType.ToString()))
+            if (GloabalDataManager.dagwWebCount.ContainsKey(GloabalDataManager.valroviaModelType.ToString()))
             {
-                GloabalDataManager.dagwWebCount[GloabalDataManager.dageModelType.ToString()] = counti;
+                GloabalDataManager.dagwWebCount[GloabalDataManager.valroviaModelType.ToString()] = counti;
             }
             else
             {
-                GloabalDataManager.dagwWebCount.Add(GloabalDataManager.dageModelType.ToString(), counti);
+                GloabalDataManager.dagwWebCount.Add(GloabalDataManager.valroviaModelType.ToString(), counti);
             }
 
         }

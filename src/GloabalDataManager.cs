@@ -16,17 +16,17 @@ public class GloabalDataManager
     //默认建议显示
     public static MelroliaEmnu.ModelShowType _modeShowType = MelroliaEmnu.ModelShowType.IdentificationDisplay;
     public static MelroliaEmnu.UIStateView uiStateViewType = MelroliaEmnu.UIStateView.VuforiaARView;
-    public static DageModelType dageModelType = DageModelType.Cultural_Relic;
+    public static ValroviaModelType valroviaModelType = ValroviaModelType.Cultural_Relic;
     public static Dictionary<string, int> dagwWebCount = new Dictionary<string, int>();
 
     public static string version_net_url = "http://updates.example/AppVersion.xml";
     public static VersionInfo versionInfo = null;
 
-    public static Dictionary<DageModelType, float> _scrollViewValue = new Dictionary<DageModelType, float>();
+    public static Dictionary<ValroviaModelType, float> _scrollViewValue = new Dictionary<ValroviaModelType, float>();
 
     public static bool isLoadScene = false;
 
-    public static Dictionary<DageModelType, DwebDataContain> WebDataMarkerDic = new Dictionary<DageModelType, DwebDataContain>();
+    public static Dictionary<ValroviaModelType, DwebDataContain> WebDataMarkerDic = new Dictionary<ValroviaModelType, DwebDataContain>();
     public static BaseDownLoad baseDownloadingInfo;
     public static bool isDownLoading;
     public static bool isInstancedSky = false;

@@ -45,7 +45,7 @@ namespace GarlaLia
                 Array.Clear(imagebytes,0,imagebytes.Length);
             }
             imagebytes = null;
-            if (GloabalDataManager._arUIType == ARUIType.VUFORIA)
+            if (GloabalDataManager._arUIType == ARUIType.VuforiaUI)
             {
                 Debug.LogFormat($"vuforia img");
                 GetVuforiaCapture();

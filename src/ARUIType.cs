@@ -1,0 +1,8 @@
+/// <summary>
+/// AR界面模式
+/// </summary>
+public enum ARUIType
+{
+    VuforiaUI,
+    KudanUI
+}

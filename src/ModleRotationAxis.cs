@@ -1,0 +1,8 @@
+/// <summary>
+/// 模型旋转轴
+/// </summary>
+public enum ModleRotationAxis
+{
+    AxisY,
+    AxisZ
+}

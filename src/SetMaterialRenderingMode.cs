@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// 材质渲染模式设置
+/// </summary>
+public class SetMaterialRenderingMode : MonoBehaviour
+{
+}
