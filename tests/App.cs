@@ -17,6 +17,7 @@ static class App
     public static string Dir;
     public static ContentServer Server { get { return s_Server; } }
     public static string Persistent { get { return Application.persistentDataPath; } }
+    public static string CacheFolder { get { return Path.Combine(Path.GetDirectoryName(Persistent), "UnityCache"); } }
 
     /// <summary>Resets everything and sets the settings the start needs; the scene is not loaded yet.</summary>
     public static void Fresh()

@@ -297,6 +297,7 @@ namespace GarlaLia
             if(url_web_json_value == string.Empty)
             { 
                 Debug.LogFormat("服务器未响应");
+                TTUIPage.ShowPage<SerErrorTipPage>();
                 return 1;
             }
 
