@@ -34,7 +34,7 @@ public class ItemLoader:MonoBehaviour {
 		if(ToolSingleManager.GetNetWorkState()){
 
 			if(_currentItem!=null){
-				GloabalDataManager.dealOrginalUrl = ToolSingleManager.SplitStrValue("http://model3d.example/AR/", "/",_currentItem.u3d_downLoad_url);
+				GloabalDataManager.dealOrginalUrl = ToolSingleManager.SplitStrValue("http://models.example/AR/", "/",_currentItem.u3d_downLoad_url);
 				GloabalDataManager._modeShowType = MelroliaEmnu.ModelShowType.DirectDisplay;
 				// 地址赋值，提取码
 				Debug.LogFormat("***************** 提取码为 {0}",GloabalDataManager.dealOrginalUrl);

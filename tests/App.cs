@@ -85,6 +85,26 @@ static class App
         return "{\"count\":" + count + ",\"model\":[" + string.Join(",", models) + "]}";
     }
 
+    /// <summary>Makes the camera see a QR code holding text (the "camera_frame" setting).</summary>
+    public static void CameraSeesQr(string text)
+    {
+        var matrix = new ZXing.QrCode.QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, 240, 240);
+        var tex = new Texture2D(matrix.Width, matrix.Height);
+        for (int y = 0; y < matrix.Height; y++)
+            for (int x = 0; x < matrix.Width; x++)
+                tex.SetPixel(x, y, matrix[x, y] ? Color.black : Color.white);
+        var file = Path.Combine(Dir, "frame-" + Guid.NewGuid().ToString("N") + ".png");
+        File.WriteAllBytes(file, tex.EncodeToPNG());
+        Settings.Set("camera_frame", file);
+    }
+
+    /// <summary>Opens the AR page from the bottom navigation, as the user does.</summary>
+    public static void OpenAR()
+    {
+        Page<GarlaLia.NavigationView>().transform.Find("NavigationBar/AR_BTN").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Engine.Frames(2);
+    }
+
     public static bool Run(Func<bool> condition, int maxFrames = 3000) { return Engine.RunUntil(condition, maxFrames); }
 
     public static T Page<T>() where T : TTUIPage
