@@ -22,6 +22,7 @@ static class App
     /// <summary>Resets everything and sets the settings the start needs; the scene is not loaded yet.</summary>
     public static void Fresh()
     {
+        if (ARManager.Instance != null) ARManager.Instance.AbortDecodeQR();
         Engine.Reset();
         Engine.Echo = Environment.GetEnvironmentVariable("ENGINE_ECHO") == "1";
         ResetAppStatics();
@@ -103,6 +104,19 @@ static class App
     {
         Page<GarlaLia.NavigationView>().transform.Find("NavigationBar/AR_BTN").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Engine.Frames(2);
+    }
+
+    /// <summary>Runs frames with real time between them, for the decode thread, until the condition holds.</summary>
+    public static bool RunReal(Func<bool> condition, float seconds)
+    {
+        var until = DateTime.UtcNow.AddSeconds(seconds);
+        while (!condition())
+        {
+            if (DateTime.UtcNow > until) return false;
+            Engine.Frame();
+            System.Threading.Thread.Sleep(5);
+        }
+        return true;
     }
 
     public static bool Run(Func<bool> condition, int maxFrames = 3000) { return Engine.RunUntil(condition, maxFrames); }
