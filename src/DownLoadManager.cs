@@ -674,11 +674,11 @@ public class DownLoadManager : MonoBehaviour
                 DatInfo datinfo = new DatInfo(1, PrefbaName);
                 MultyLoadDataSet vuforia_data_set = new MultyLoadDataSet();
                 SaveDataSetting.UpdateXmlDataSet(datinfo, PrefbaName);
-                vuforia_data_set.StreamingAssetsPathLoadDataSet(PrefbaName);
                 vuforia_data_set.LoadDataSetCallbackAction += () =>
                 {
                     VuforiaController.Instance.SendActionListenerHide(PrefbaName); 
                 };
+                vuforia_data_set.StreamingAssetsPathLoadDataSet(PrefbaName);
             }
             QRCodeTrackableEventHandler.isCatchModle = true;
             GloabalDataManager.instance_Qr_Track_GO.SetActive(true);
@@ -700,7 +700,7 @@ public class DownLoadManager : MonoBehaviour
         if (info.bundleType == AppLoadingBundleType.Tshrit_TrackImage_Bundle)
         {
             GloabalDataManager.instance_Tshrit_GO = Instantiate(mab.LoadAsset(PrefbaName)) as GameObject;
-            GloabalDataManager.instance_Tshrit_GO.name = PrefbaName; 
+            GloabalDataManager.instance_Tshrit_GO.name = PrefbaName.Replace("_2017", string.Empty);
             if (MelroliaTshritImageTrackableEventHandler.isCatchTshrit)
             {
                 GloabalDataManager.instance_Tshrit_GO.SetActive(true);
