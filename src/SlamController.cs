@@ -104,6 +104,7 @@ public class SlamController : MonoBehaviour {
 
     void Update()
     {
+        isStarted = _kudanTracker.CurrentTrackingMethod != null;
         TargetPanelChect();
         ScalingModel();
     }

@@ -1,7 +1,8 @@
 // Stand-in for the Kudan AR SDK (a device tracker): it keeps its tracking method and ArbiTrack
-// state, and answers the floor pose from the "kudan_floor_position" / "kudan_floor_rotation"
-// settings (x,y,z).
-using System;
+// state, answers the floor pose from the "kudan_floor_position" / "kudan_floor_rotation" settings
+// (x,y,z), and loses ArbiTrack while the "kudan_track_lost" setting is true. Markerless transform
+// drivers show their object at the ArbiTrack pose while it tracks and hide it otherwise.
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Stubs;
@@ -16,14 +17,20 @@ namespace Kudan.AR
     public class TrackingMethodMarkerless : TrackingMethodBase { }
     public class TrackingMethodMarker : TrackingMethodBase { }
 
-    /// <summary>Moves its object to the tracker's ArbiTrack pose while tracking.</summary>
-    public class MarkerlessTransformDriver : MonoBehaviour { }
+    public class MarkerlessTransformDriver : MonoBehaviour
+    {
+        internal static readonly List<MarkerlessTransformDriver> s_Drivers = new List<MarkerlessTransformDriver>();
+        void Awake() { s_Drivers.Add(this); }
+        void OnDestroy() { s_Drivers.Remove(this); }
+    }
 
     public class KudanTracker : MonoBehaviour
     {
         [SerializeField] TrackingMethodBase _defaultTrackingMethod;
         TrackingMethodBase m_Current;
         bool m_ArbiTracking;
+        Vector3 m_ArbiPosition;
+        Quaternion m_ArbiRotation;
         public TrackingMethodBase CurrentTrackingMethod { get { return m_Current; } }
 
         void Start()
@@ -32,6 +39,16 @@ namespace Kudan.AR
             Debug.Log("[Kudan] tracker started");
         }
         void OnDisable() { m_ArbiTracking = false; }
+        void Update()
+        {
+            if (Settings.GetBool("kudan_track_lost", false)) m_ArbiTracking = false;
+            foreach (var d in MarkerlessTransformDriver.s_Drivers.ToList())
+            {
+                if (d == null) continue;
+                if (d.gameObject.activeSelf != m_ArbiTracking) d.gameObject.SetActive(m_ArbiTracking);
+                if (m_ArbiTracking) { d.transform.position = m_ArbiPosition; d.transform.rotation = m_ArbiRotation; }
+            }
+        }
 
         public void ChangeTrackingMethod(TrackingMethodBase newTrackingMethod)
         {
@@ -48,7 +65,11 @@ namespace Kudan.AR
             position = Vec("kudan_floor_position");
             orientation = Quaternion.Euler(Vec("kudan_floor_rotation"));
         }
-        public void ArbiTrackStart(Vector3 position, Quaternion orientation) { m_ArbiTracking = true; Debug.Log("[Kudan] ArbiTrack start at " + position); }
+        public void ArbiTrackStart(Vector3 position, Quaternion orientation)
+        {
+            m_ArbiTracking = true; m_ArbiPosition = position; m_ArbiRotation = orientation;
+            Debug.Log("[Kudan] ArbiTrack start at " + position);
+        }
         public void ArbiTrackStop() { m_ArbiTracking = false; Debug.Log("[Kudan] ArbiTrack stop"); }
         public bool ArbiTrackIsTracking() { return m_ArbiTracking; }
     }
