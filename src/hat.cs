@@ -56,7 +56,7 @@ public class hat : MonoBehaviour {
             curFace.SetActive(false);
         }
 
-        if(face.Length >= index)
+        if(face.Length > index)
         {
             face[index].SetActive(true);
             curFace = face[index];
