@@ -1,6 +1,6 @@
 // The example that does Unity's part for the scripts in src/: it reads the settings, starts the
 // content server stand-in the http_proxy setting points at, builds the scenes from their files
-// (MainApp is build index 0, SlamScene 1) and runs the frame loop.
+// (MainApp is build index 0, SlamScene 1) and runs the frame loop in real time.
 using System;
 using System.IO;
 using System.Linq;
@@ -50,7 +50,13 @@ public static class Player
         {
             RegisterScenes();
             Engine.LoadScene("MainApp");
-            Engine.Frames(Settings.GetInt("frames", 300));
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = Settings.GetInt("frames", 300); i > 0 && !Engine.QuitRequested; i--)
+            {
+                Engine.Frame();
+                var ahead = Engine.Now - clock.Elapsed.TotalSeconds;
+                if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+            }
             Console.WriteLine("-- " + Engine.FrameCount + " frames, " + server.Requests.Count + " requests, " + Engine.Errors.Count + " errors");
             Environment.Exit(Engine.Errors.Count == 0 ? 0 : 1);
         }
