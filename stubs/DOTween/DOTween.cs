@@ -23,7 +23,6 @@ namespace DG.Tweening
         internal Action<float> apply;
 
         public bool IsActive() { return !finished; }
-        public bool IsComplete() { return finished; }
         public void Kill(bool complete = false)
         {
             if (finished) return;
@@ -80,13 +79,6 @@ namespace DG.Tweening
             var t = new Tweener { target = target, duration = duration, begin = begin, apply = apply };
             s_Tweens.Add(t);
             return t;
-        }
-        public static int KillAll(bool complete = false)
-        {
-            int n = s_Tweens.Count;
-            foreach (var t in s_Tweens.ToArray()) t.Kill(complete);
-            s_Tweens.Clear();
-            return n;
         }
     }
 

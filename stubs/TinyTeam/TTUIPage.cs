@@ -27,7 +27,6 @@ namespace TinyTeam.UI
         static readonly Dictionary<string, TTUIPage> m_allPages = new Dictionary<string, TTUIPage>();
         static readonly List<TTUIPage> m_currentPageNodes = new List<TTUIPage>();
         public static Dictionary<string, TTUIPage> allPages { get { return m_allPages; } }
-        public static List<TTUIPage> currentPageNodes { get { return m_currentPageNodes; } }
         public static Func<string, Object> delegateSyncLoadUI = null;
 
         static TTUIPage()

@@ -59,7 +59,6 @@ namespace UnityEngine
                 .Select(f => Load(path + "/" + Path.GetFileNameWithoutExtension(f), type)).Where(o => o != null).Distinct().ToArray();
         }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_Done = true }; }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 
     public class WWW : CustomYieldInstruction, IDisposable
@@ -128,12 +127,10 @@ namespace UnityEngine
             var hash = Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(key)));
             return new WWW(url, Path.Combine(Caching.Folder, hash));
         }
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
 
         public string url { get { return m_Url; } }
         public bool isDone { get { return m_Done; } }
         public float progress { get { return m_Done ? 1f : m_Progress; } }
-        public float uploadProgress { get { return 1f; } }
         public string error { get { return m_Done ? m_Error : null; } }
         public byte[] bytes { get { return m_Done && m_Bytes != null ? m_Bytes : new byte[0]; } }
         public int bytesDownloaded { get { return bytes.Length; } }
@@ -175,11 +172,8 @@ namespace UnityEngine
             foreach (var kv in assets) b.m_Assets[kv.Key] = kv.Value;
             return b;
         }
-        public static AssetBundle LoadFromMemory(byte[] binary) { return FromBytes(binary, ""); }
-        public static AssetBundle LoadFromFile(string path) { return File.Exists(path) ? FromBytes(File.ReadAllBytes(path), Path.GetFileName(path)) : null; }
 
         public bool Contains(string name) { return m_Assets.ContainsKey(name); }
-        public string[] GetAllAssetNames() { return m_Assets.Keys.ToArray(); }
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
         public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
         public Object LoadAsset(string name, Type type)
@@ -187,7 +181,6 @@ namespace UnityEngine
             if (!m_Assets.TryGetValue(name, out var go)) return null;
             return typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : go;
         }
-        public Object[] LoadAllAssets() { return m_Assets.Values.Cast<Object>().ToArray(); }
         public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest { m_Asset = LoadAsset(name, type), m_Done = true }; }
         public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAssetAsync(name, typeof(T)); }
         public void Unload(bool unloadAllLoadedObjects)
@@ -201,11 +194,9 @@ namespace UnityEngine
     {
         internal Object m_Asset;
         public Object asset { get { return m_Asset; } }
-        public Object[] allAssets { get { return m_Asset == null ? new Object[0] : new[] { m_Asset }; } }
     }
 
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, ETC_RGB4 = 34 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp }
 
     public class Texture : Object
@@ -213,7 +204,6 @@ namespace UnityEngine
         internal int m_Width, m_Height;
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
-        public FilterMode filterMode { get; set; }
         public TextureWrapMode wrapMode { get; set; }
     }
 
@@ -267,7 +257,6 @@ namespace UnityEngine
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         public void Compress(bool highQuality) { m_Format = TextureFormat.ETC_RGB4; }
-        public bool Resize(int width, int height) { m_Width = width; m_Height = height; m_Pixels = new byte[width * height * 4]; return true; }
         int Index(int x, int y) { return ((m_Height - 1 - y) * m_Width + x) * 4; }
         public Color GetPixel(int x, int y)
         {
@@ -288,7 +277,6 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; }
         public static RenderTexture active { get; set; }
         public bool Create() { return true; }
-        public void Release() { }
     }
 
     public sealed class Sprite : Object
@@ -318,7 +306,6 @@ namespace UnityEngine
         readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
         readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
-        readonly HashSet<string> m_Keywords = new HashSet<string>();
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = -1;
         public Material(Shader shader) { this.shader = shader; }
@@ -328,10 +315,8 @@ namespace UnityEngine
             foreach (var kv in source.m_Colors) m_Colors[kv.Key] = kv.Value;
             foreach (var kv in source.m_Floats) m_Floats[kv.Key] = kv.Value;
             foreach (var kv in source.m_Textures) m_Textures[kv.Key] = kv.Value;
-            m_Keywords.UnionWith(source.m_Keywords);
         }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public void SetColor(string name, Color value) { m_Colors[name] = value; }
         public Color GetColor(string name) { return m_Colors.TryGetValue(name, out var c) ? c : Color.white; }
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
@@ -340,11 +325,6 @@ namespace UnityEngine
         public int GetInt(string name) { return (int)GetFloat(name); }
         public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
         public Texture GetTexture(string name) { return m_Textures.TryGetValue(name, out var t) ? t : null; }
-        public bool HasProperty(string name) { return m_Colors.ContainsKey(name) || m_Floats.ContainsKey(name) || m_Textures.ContainsKey(name); }
-        public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
-        public void SetOverrideTag(string tag, string value) { }
     }
 
     public sealed class AudioClip : Object
@@ -382,7 +362,6 @@ namespace UnityEngine
     {
         public float length { get; set; }
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; } = true;
     }
 
     public class RuntimeAnimatorController : Object

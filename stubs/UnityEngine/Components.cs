@@ -8,11 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Stubs;
 
-namespace UnityEngine.Rendering
-{
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-}
-
 namespace UnityEngine
 {
     public class Mesh : Object
@@ -41,9 +36,6 @@ namespace UnityEngine
         public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; } }
         public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
         public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
-        public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
-        public Rendering.ShadowCastingMode shadowCastingMode { get; set; }
-        public bool receiveShadows { get; set; }
         public int sortingOrder { get; set; }
         public Bounds bounds
         {
@@ -62,35 +54,21 @@ namespace UnityEngine
     {
         public Mesh sharedMesh { get; set; }
     }
-    public class LineRenderer : Renderer { }
 
     public class Collider : Component
     {
         [SerializeField] bool m_Enabled = true;
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isTrigger { get; set; }
     }
     public class BoxCollider : Collider { public Vector3 center { get; set; } public Vector3 size { get; set; } = Vector3.one; }
-    public class SphereCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; }
-    public class CapsuleCollider : Collider { }
-    public class MeshCollider : Collider { }
-
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
     public class Rigidbody : Component
     {
         [SerializeField] bool m_UseGravity = true;
         [SerializeField] bool m_IsKinematic;
-        [SerializeField] float m_Mass = 1f;
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
         public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
         public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
-        public float mass { get { return m_Mass; } set { m_Mass = value; } }
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            velocity += mode == ForceMode.Impulse ? force / m_Mass : mode == ForceMode.VelocityChange ? force : force / m_Mass * Time.deltaTime;
-        }
     }
 
     public struct RaycastHit
@@ -126,8 +104,6 @@ namespace UnityEngine
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return new RaycastHit[0]; }
     }
 
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         [SerializeField] float m_FieldOfView = 60f;
@@ -138,15 +114,9 @@ namespace UnityEngine
         {
             get { return (Camera)Engine.LiveComponents(typeof(Camera)).FirstOrDefault(c => ((Camera)c).enabled && ((Camera)c).CompareTag("MainCamera")); }
         }
-        public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
         public float depth { get { return m_Depth; } set { m_Depth = value; } }
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
         public float aspect { get { return pixelWidth / (float)pixelHeight; } }
         public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
@@ -180,7 +150,6 @@ namespace UnityEngine
             }
             return new Vector3((nx + 1f) * 0.5f * pixelWidth, (ny + 1f) * 0.5f * pixelHeight, l.z);
         }
-        public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z)); }
     }
 
     public enum LightType { Spot, Directional, Point, Area }
@@ -191,8 +160,6 @@ namespace UnityEngine
         public float range { get; set; } = 10f;
         public LightType type { get; set; } = LightType.Directional;
     }
-
-    public class AudioListener : Behaviour { }
 
     public class AudioSource : MonoBehaviour
     {
@@ -205,8 +172,6 @@ namespace UnityEngine
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
-        public bool mute { get; set; }
-        public float spatialBlend { get; set; }
         public int playCount { get; private set; }
         float Elapsed { get { return (float)((m_PausedAt ?? Engine.Now) - m_Start); } }
         public float time { get { return m_Playing ? Elapsed : 0f; } set { m_Start = (m_PausedAt ?? Engine.Now) - value; } }
@@ -271,9 +236,6 @@ namespace UnityEngine
         }
         public AnimationState this[string name] { get { Advance(); return States.TryGetValue(name, out var s) ? s : null; } }
         public IEnumerator GetEnumerator() { return States.Values.ToList().GetEnumerator(); }
-        public int GetClipCount() { return States.Count; }
-        public AnimationClip GetClip(string name) { return States.TryGetValue(name, out var s) ? s.clip : null; }
-        public void AddClip(AnimationClip clip, string newName) { States[newName] = new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode }; }
         void OnEnable() { if (m_PlayAutomatically && clip != null) Play(); }
 
         void Advance()
@@ -327,7 +289,6 @@ namespace UnityEngine
         internal AnimatorStateInfo(string name, float normalizedTime, float length) { m_Name = name; this.normalizedTime = normalizedTime; this.length = length; }
         public float normalizedTime { get; private set; }
         public float length { get; private set; }
-        public int shortNameHash { get { return (m_Name ?? "").GetHashCode(); } }
         public bool IsName(string name) { return name == m_Name; }
     }
 
@@ -347,10 +308,8 @@ namespace UnityEngine
             return c != null && c.length > 0 ? c.length : 1f;
         }
         public void SetTrigger(string name) { m_Params[name] = true; Enter(name); }
-        public void ResetTrigger(string name) { m_Params.Remove(name); }
         public void SetInteger(string name, int value) { m_Params[name] = value; }
         public int GetInteger(string name) { return m_Params.TryGetValue(name, out var v) && v is int i ? i : 0; }
-        public void SetBool(string name, bool value) { m_Params[name] = value; }
         public bool GetBool(string name) { return m_Params.TryGetValue(name, out var v) && v is bool b && b; }
         public void SetFloat(string name, float value) { m_Params[name] = value; }
         public float GetFloat(string name) { return m_Params.TryGetValue(name, out var v) && v is float f ? f : 0f; }
@@ -389,18 +348,9 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
         public float scaleFactor { get; set; } = 1f;
-    }
-    public class CanvasGroup : Behaviour
-    {
-        public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }

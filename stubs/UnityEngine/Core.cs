@@ -19,47 +19,31 @@ namespace UnityEngine
         {
             return args == null || args.Length == 0 ? format : string.Format(CultureInfo.InvariantCulture, format, args);
         }
-        public static bool isDebugBuild { get { return true; } }
         public static void Log(object message) { Engine.Log(LogType.Log, message == null ? "Null" : message.ToString()); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogFormat(string format, params object[] args) { Engine.Log(LogType.Log, Format(format, args)); }
         public static void LogWarning(object message) { Engine.Log(LogType.Warning, message == null ? "Null" : message.ToString()); }
-        public static void LogWarningFormat(string format, params object[] args) { Engine.Log(LogType.Warning, Format(format, args)); }
         public static void LogError(object message) { Engine.Log(LogType.Error, message == null ? "Null" : message.ToString()); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogErrorFormat(string format, params object[] args) { Engine.Log(LogType.Error, Format(format, args)); }
         public static void LogException(Exception exception) { Engine.Log(LogType.Exception, exception.ToString()); }
         public static void Assert(bool condition) { if (!condition) Engine.Log(LogType.Assert, "Assertion failed"); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
     }
 
     public static class Time
     {
         public static float time { get { return (float)Engine.Now; } }
         public static float deltaTime { get { return Engine.FrameTime; } }
-        public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
-        public static float unscaledTime { get { return (float)Engine.Now; } }
-        public static float smoothDeltaTime { get { return Engine.FrameTime; } }
-        public static float fixedDeltaTime { get { return Engine.FrameTime; } set { } }
-        public static float realtimeSinceStartup { get { return (float)Engine.Now; } }
-        public static float timeSinceLevelLoad { get { return (float)Engine.Now; } }
-        public static int frameCount { get { return Engine.FrameCount; } }
-        public static float timeScale { get; set; } = 1f;
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
-        public float pressure { get; set; }
     }
 
     public enum KeyCode
@@ -93,19 +77,14 @@ namespace UnityEngine
         }
 
         public static Vector3 mousePosition { get; internal set; }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
         public static int touchCount { get { return s_Touches.Length; } }
         public static Touch GetTouch(int index) { return s_Touches[index]; }
         public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return s_Down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetMouseButton(int button) { return s_Mouse[button]; }
         public static bool GetMouseButtonDown(int button) { return s_Mouse[button] && !s_MousePrev[button]; }
         public static bool GetMouseButtonUp(int button) { return !s_Mouse[button] && s_MousePrev[button]; }
         public static float GetAxis(string axisName) { return s_Axes.TryGetValue(axisName, out var v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
@@ -123,19 +102,11 @@ namespace UnityEngine
             }
         }
         public static string streamingAssetsPath { get { return Settings.Get("streaming_assets_path") ?? Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-        public static string temporaryCachePath { get { return Path.Combine(Path.GetDirectoryName(persistentDataPath), "cache"); } }
         public static string version { get { return Settings.Get("version", "1.0"); } }
-        public static string productName { get { return Settings.Get("product_name", ""); } }
         public static string identifier { get { return Settings.Get("identifier", ""); } }
         public static RuntimePlatform platform { get { return (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), Settings.Get("platform", "Android")); } }
         public static NetworkReachability internetReachability { get { return (NetworkReachability)Enum.Parse(typeof(NetworkReachability), Settings.Get("network", "ReachableViaLocalAreaNetwork")); } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static int loadedLevel { get { return Engine.ActiveScene.buildIndex; } }
-        public static string loadedLevelName { get { return Engine.ActiveScene.name; } }
         public static void Quit() { Debug.Log("[Application] Quit"); Engine.QuitRequested = true; }
         public static void OpenURL(string url) { Debug.Log("[Application] OpenURL " + url); }
         public static void LoadLevel(int index) { Engine.RequestLoad(index); }
@@ -146,19 +117,12 @@ namespace UnityEngine
     {
         public static int width { get { return Settings.GetInt("screen_width", 1080); } }
         public static int height { get { return Settings.GetInt("screen_height", 1920); } }
-        public static float dpi { get { return Settings.GetFloat("screen_dpi", 0f); } }
-        public static int sleepTimeout { get; set; }
-        public static bool fullScreen { get; set; } = true;
     }
-
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public static class SystemInfo
     {
         public static string deviceModel { get { return Settings.Get("device_model", "<unknown>"); } }
         public static float batteryLevel { get { return Settings.GetFloat("battery", -1f); } }
-        public static string deviceUniqueIdentifier { get { return Settings.Get("device_id", ""); } }
-        public static string operatingSystem { get { return Settings.Get("operating_system", ""); } }
     }
 
     public static class Handheld
@@ -176,8 +140,6 @@ namespace UnityEngine
             Debug.Log("[Caching] ClearCache");
             return true;
         }
-        public static bool CleanCache() { return ClearCache(); }
-        public static bool ready { get { return true; } }
     }
 
     public static class PlayerPrefs
@@ -213,7 +175,6 @@ namespace UnityEngine
         }
         static void Set(string key, object v) { Data[key] = v; Save(); }
         public static bool HasKey(string key) { return Data.ContainsKey(key); }
-        public static void DeleteKey(string key) { Data.Remove(key); Save(); }
         public static void DeleteAll() { Data.Clear(); Save(); }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { return Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
@@ -223,7 +184,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { Set(key, value); }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
-        public static void SetString(string key, string value) { Set(key, value); }
     }
 
     public class AndroidJavaObject : IDisposable
@@ -260,7 +220,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
@@ -295,7 +254,6 @@ namespace UnityEngine
         internal bool m_Done;
         public bool isDone { get { return m_Done; } }
         public float progress { get { return m_Done ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
     }
 }

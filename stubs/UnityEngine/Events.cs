@@ -47,9 +47,6 @@ namespace UnityEngine.Events
         [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         internal void AddPersistent(PersistentCall call) { m_PersistentCalls.Add(call); }
         protected void InvokePersistent(params object[] args) { foreach (var c in m_PersistentCalls.ToList()) c.Invoke(args); }
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-        public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].m_MethodName; }
-        public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].m_Target; }
     }
 
     [Serializable]

@@ -17,8 +17,6 @@ namespace UnityEngine
         internal bool m_Destroyed;
 
         public virtual string name { get { return m_Name; } set { m_Name = value; } }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return m_Id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override int GetHashCode() { return m_Id; }
         public override bool Equals(object other)
@@ -62,7 +60,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object { return Engine.LiveComponents(typeof(T)).Cast<T>().ToArray(); }
     }
 
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
     public enum Space { World, Self }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
@@ -96,7 +93,6 @@ namespace UnityEngine
         public bool CompareTag(string t) { return m_Tag == t; }
         public bool activeSelf { get { return m_ActiveSelf; } }
         public bool activeInHierarchy { get { return m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.m_GameObject.activeInHierarchy); } }
-        public bool isStatic { get; set; }
         public SceneManagement.Scene scene { get { return new SceneManagement.Scene(m_Scene); } }
         internal bool IsLive { get { return m_Scene != null && !m_Destroyed; } }
 
@@ -201,19 +197,8 @@ namespace UnityEngine
         }
 
         public static GameObject Find(string name) { return Engine.Find(name); }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return Engine.AllLiveObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.AllLiveObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>();
-            go.AddComponent<MeshRenderer>().m_Size = Vector3.one;
-            return go;
-        }
     }
-
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public class Component : Object
     {
@@ -262,7 +247,6 @@ namespace UnityEngine
     {
         internal bool m_Awoken, m_Started;
 
-        public bool useGUILayout { get; set; }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -305,8 +289,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute

@@ -13,14 +13,11 @@ namespace UnityEngine.SceneManagement
         internal Scene(Engine.SceneData data) { m_Data = data; }
         public string name { get { return m_Data == null ? null : m_Data.name; } }
         public int buildIndex { get { return m_Data == null ? -1 : m_Data.buildIndex; } }
-        public bool isLoaded { get { return m_Data != null; } }
         public bool IsValid() { return m_Data != null; }
-        public GameObject[] GetRootGameObjects() { return m_Data == null ? new GameObject[0] : m_Data.roots.Where(g => g).ToArray(); }
     }
 
     public static class SceneManager
     {
-        public static int sceneCount { get { return 1; } }
         public static Scene GetActiveScene() { return new Scene(Engine.ActiveScene); }
         public static void LoadScene(string sceneName) { Engine.RequestLoad(sceneName); }
         public static void LoadScene(int sceneBuildIndex) { Engine.RequestLoad(sceneBuildIndex); }

@@ -15,51 +15,37 @@ namespace UnityEngine.UI
     {
         [SerializeField] Color m_Color = Color.white;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool raycastTarget { get; set; } = true;
         public Material material { get; set; }
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
-        public void SetAllDirty() { }
     }
     public class MaskableGraphic : Graphic { public bool maskable { get; set; } = true; }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
         [SerializeField] Type m_Type;
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Sprite overrideSprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
         public Type type { get { return m_Type; } set { m_Type = value; } }
-        public FillMethod fillMethod { get; set; }
-        public bool preserveAspect { get; set; }
-        public void SetNativeSize() { }
     }
 
     public class RawImage : MaskableGraphic
     {
         [SerializeField] Texture m_Texture;
         public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
-        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
     }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] string m_Text = "";
-        [SerializeField] int m_FontSize = 14;
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
-        public bool supportRichText { get; set; } = true;
     }
 
     public class Selectable : UIBehaviour
     {
         [SerializeField] bool m_Interactable = true;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public bool IsInteractable() { return m_Interactable && isActiveAndEnabled; }
     }
 
     public class Button : Selectable
@@ -81,9 +67,7 @@ namespace UnityEngine.UI
             get { return m_Value; }
             set { var v = Mathf.Clamp01(value); if (v == m_Value) return; m_Value = v; m_OnValueChanged.Invoke(v); }
         }
-        public void SetValueWithoutNotify(float input) { m_Value = Mathf.Clamp01(input); }
         public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-        public int numberOfSteps { get; set; }
         public Direction direction { get; set; } = Direction.BottomToTop;
         public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
     }
@@ -96,9 +80,6 @@ namespace UnityEngine.UI
         [SerializeField] bool m_WholeNumbers;
         [SerializeField] float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; } }
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; } }
         public float value
         {
             get { return m_Value; }
@@ -110,7 +91,6 @@ namespace UnityEngine.UI
                 m_Value = v; m_OnValueChanged.Invoke(v);
             }
         }
-        public float normalizedValue { get { return Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); } set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); } }
         public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
     }
 
@@ -119,7 +99,6 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
         [SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
-        public ToggleGroup group { get; set; }
         public bool isOn
         {
             get { return m_IsOn; }
@@ -127,14 +106,9 @@ namespace UnityEngine.UI
         }
         public ToggleEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
     }
-    public class ToggleGroup : UIBehaviour { public bool allowSwitchOff { get; set; } }
 
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
         public float matchWidthOrHeight { get; set; }
-        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
-        public ScaleMode uiScaleMode { get; set; }
     }
-    public class GraphicRaycaster : UIBehaviour { }
 }

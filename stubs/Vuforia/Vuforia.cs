@@ -42,7 +42,6 @@ namespace Vuforia
         public Trackable Trackable { get { return m_Trackable ?? (m_Trackable = new NamedTarget(m_TrackableName)); } }
         public Status CurrentStatus { get; private set; } = Status.NOT_FOUND;
         public void RegisterTrackableEventHandler(ITrackableEventHandler handler) { if (!m_Handlers.Contains(handler)) m_Handlers.Add(handler); }
-        public bool UnregisterTrackableEventHandler(ITrackableEventHandler handler) { return m_Handlers.Remove(handler); }
 
         internal void Report(Status status)
         {
@@ -191,18 +190,12 @@ namespace Vuforia
         }
         public IEnumerable<string> TargetNames { get { return m_Targets; } }
         public bool Contains(Trackable trackable) { return trackable != null && m_Targets.Contains(trackable.Name); }
-        public IEnumerable<Trackable> GetTrackables()
-        {
-            return TrackerManager.AllTrackables().Where(t => m_Targets.Contains(t.TrackableName)).Select(t => t.Trackable);
-        }
     }
 
     public class ObjectTracker : Tracker
     {
         readonly List<DataSet> m_Active = new List<DataSet>();
         public DataSet CreateDataSet() { return new DataSet(); }
-        public IEnumerable<DataSet> GetActiveDataSets() { return m_Active.ToArray(); }
-        public bool DeactivateDataSet(DataSet set) { return m_Active.Remove(set); }
         /// <summary>Gives each target of the set that is not in the scene yet an object with an ImageTargetBehaviour.</summary>
         public bool ActivateDataSet(DataSet set)
         {
