@@ -9,10 +9,6 @@ using Xunit;
 
 public class BundleRuleTests
 {
-    static string Md5(params string[] entries)
-    {
-        return "<files>" + string.Concat(entries.Select(e => { var p = e.Split('='); return "<File FileName=\"" + p[0] + "_unity3d_android\" MD5=\"" + p[1] + "\" Size=\"1\"/>"; })) + "</files>";
-    }
     static string Saved(string name) { return Path.Combine(App.Persistent, name + "_unity3d_android.unity3d"); }
     static int Requests(string name) { return App.Server.Requests.Count(r => r.StartsWith("http://res.example/" + name + "_unity3d_android?")); }
 
@@ -20,15 +16,15 @@ public class BundleRuleTests
     static void Check(string name, string saved, string served, bool savedBundle)
     {
         var local = Path.Combine(App.Persistent, "VersionMD5_android.xml");
-        File.WriteAllText(local, Md5(saved.Split(',')));
+        File.WriteAllText(local, BundleTests.Md5(saved.Split(',')));
         var written = File.GetLastWriteTimeUtc(local);
-        App.Serve("res.example/VersionMD5_android.xml", Md5(served.Split(',')));
+        App.Serve("res.example/VersionMD5_android.xml", BundleTests.Md5(served.Split(',')));
         if (savedBundle) File.WriteAllText(Saved(name), "bundle x\n== " + name + "\n.\n");
         App.Serve("res.example/" + name + "_unity3d_android", "bundle x\n== " + name + "\n.\n");
         GloabalDataManager.instance_Qr_code_GO = null;
         DownLoadManager.Instance.DownLoadAssetBundleV2(new BaseDownLoad(name, AppLoadingBundleType.Common_GO_Bundle, AppRecongnizeType.ReadingQRCode));
         Assert.True(App.Run(() => File.GetLastWriteTimeUtc(local) != written));
-        Assert.Equal(Md5(served.Split(',')), File.ReadAllText(local));
+        Assert.Equal(BundleTests.Md5(served.Split(',')), File.ReadAllText(local));
     }
 
     [Fact]
@@ -57,7 +53,7 @@ public class BundleRuleTests
     public void AFailedBundleDownloadOpensTheResourceError()
     {
         App.Start();
-        App.Serve("res.example/VersionMD5_android.xml", Md5("gone=1"));
+        App.Serve("res.example/VersionMD5_android.xml", BundleTests.Md5("gone=1"));
         DownLoadManager.Instance.DownLoadAssetBundleV2(new BaseDownLoad("gone", AppLoadingBundleType.Common_GO_Bundle, AppRecongnizeType.ReadingQRCode));
         Assert.True(App.Run(() => App.IsOpen<GarlaLia.ResErrorTipPage>()));
         Assert.False(File.Exists(Saved("gone")));
@@ -68,7 +64,7 @@ public class BundleRuleTests
     {
         App.Start();
         App.OpenAR();
-        App.Serve("res.example/VersionMD5_android.xml", Md5("cat_t_2017=1"));
+        App.Serve("res.example/VersionMD5_android.xml", BundleTests.Md5("cat_t_2017=1"));
         App.Serve("res.example/cat_t_2017_unity3d_android", "bundle x\n== cat_t_2017\n.\n");
         DownLoadManager.Instance.DownLoadAssetBundleV2(new BaseDownLoad("cat_t_2017", AppLoadingBundleType.Tshrit_TrackImage_Bundle, AppRecongnizeType.ReadingImageTarget));
         Assert.True(App.Run(() => GloabalDataManager.instance_Tshrit_GO != null));

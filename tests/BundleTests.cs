@@ -9,7 +9,7 @@ using Xunit;
 
 public class BundleTests
 {
-    static string Md5(params string[] entries)
+    public static string Md5(params string[] entries)
     {
         return "<files>" + string.Concat(entries.Select(e => { var p = e.Split('='); return "<File FileName=\"" + p[0] + "_unity3d_android\" MD5=\"" + p[1] + "\" Size=\"1\"/>"; })) + "</files>";
     }

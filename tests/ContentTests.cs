@@ -10,7 +10,7 @@ public class ContentTests
     /// <summary>Serves a bundle the way the content server does and has the app download and instantiate it.</summary>
     public static GameObject Download(string asset, string bundle)
     {
-        App.Serve("res.example/VersionMD5_android.xml", "<files><File FileName=\"" + asset + "_unity3d_android\" MD5=\"1\" Size=\"1\"/></files>");
+        App.Serve("res.example/VersionMD5_android.xml", BundleTests.Md5(asset + "=1"));
         App.Serve("res.example/" + asset + "_unity3d_android", "bundle " + asset + "_unity3d_android\n" + bundle);
         DownLoadManager.Instance.DownLoadAssetBundleV2(new BaseDownLoad(asset, AppLoadingBundleType.Common_GO_Bundle, AppRecongnizeType.ReadingQRCode));
         Assert.True(App.Run(() => GloabalDataManager.instance_Qr_code_GO != null));
