@@ -42,12 +42,13 @@ static class App
         Player.RegisterScenes();
     }
 
-    /// <summary>Fresh, then scene MainApp loaded and run until its first frames are done.</summary>
+    /// <summary>Fresh, then scene MainApp loaded and run until its start has settled (data.xml made).</summary>
     public static void Start()
     {
         Fresh();
         Engine.LoadScene("MainApp");
         Engine.Frames(10);
+        Run(() => File.Exists(Path.Combine(Persistent, "data.xml")));
     }
 
     static List<KeyValuePair<FieldInfo, object>> s_Initial;

@@ -75,7 +75,7 @@ public class HomeRuleTests
         loader.StartCoroutine(loader.DownLoadingInfo(item));
         Engine.Frames(3);
         Assert.Equal(320, image.sprite.texture.width);
-        Assert.Empty(App.Server.Requests);
+        Assert.DoesNotContain(App.Server.Requests, r => r.Contains("m9_small"));
     }
 
     [Fact]

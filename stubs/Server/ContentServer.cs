@@ -37,7 +37,7 @@ namespace Stubs.Server
             {
                 TcpClient client;
                 try { client = m_Listener.AcceptTcpClient(); } catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Serve(client));
+                new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }
 

@@ -89,16 +89,19 @@ namespace Stubs
             FrameCount++;
         }
         public static void Frames(int n) { for (int i = 0; i < n && !QuitRequested; i++) Frame(); }
-        /// <summary>Runs frames until the condition holds (true) or maxFrames pass (false).</summary>
+        /// <summary>Runs frames until the condition holds (true), or until maxFrames have passed and, for
+        /// what waits on the network or a thread, 10 s of real time (false); frames past maxFrames are paced.</summary>
         public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
         {
-            for (int i = 0; i < maxFrames; i++)
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; !condition(); i++)
             {
-                if (condition()) return true;
+                if (i >= maxFrames && clock.Elapsed.TotalSeconds > 10) return false;
                 Frame();
-                if (i % 20 == 19) System.Threading.Thread.Sleep(1);
+                if (i >= maxFrames) System.Threading.Thread.Sleep(5);
+                else if (i % 10 == 9) System.Threading.Thread.Sleep(1);
             }
-            return condition();
+            return true;
         }
         public static void RunSeconds(float seconds) { Frames((int)Math.Ceiling(seconds / FrameTime)); }
 
