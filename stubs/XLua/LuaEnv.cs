@@ -1,6 +1,11 @@
-// Replacement for xLua, written from its callers (XluaSingler and the generated XluaSinglerWrap).
-// Its Lua runtime belongs to the Lua content issue; until then the calls say so.
+// Replacement for xLua, written from its callers (XluaSingler and the generated XluaSinglerWrap),
+// running Lua through MoonSharp. This file: the environment (one MoonSharp Script, the CS table, the
+// generated initers), LuaTable over a MoonSharp Table, and the attributes the app's code carries.
 using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using MoonSharp.Interpreter;
+using MoonSharp.Interpreter.Interop;
 
 namespace XLua
 {
@@ -20,53 +25,100 @@ namespace XLua
 
     public class LuaTable : IDisposable
     {
-        public void Set<TKey, TValue>(TKey key, TValue value) { throw new NotSupportedException("Lua runtime"); }
-        public void Get<TKey, TValue>(TKey key, out TValue value) { throw new NotSupportedException("Lua runtime"); }
-        public void SetMetaTable(LuaTable metaTable) { throw new NotSupportedException("Lua runtime"); }
+        internal readonly Table table;
+        readonly ObjectTranslator translator;
+
+        internal LuaTable(ObjectTranslator translator, Table table)
+        {
+            this.translator = translator;
+            this.table = table;
+        }
+
+        public void Set<TKey, TValue>(TKey key, TValue value)
+        {
+            table.Set(translator.ToLua(key), translator.ToLua(value));
+        }
+
+        /// <summary>Reads the key as Lua's t[key] would (following __index), converted to TValue.</summary>
+        public void Get<TKey, TValue>(TKey key, out TValue value)
+        {
+            object o = translator.ToCs(Index(table, translator.ToLua(key), 0), typeof(TValue));
+            value = o == null ? default(TValue) : (TValue)o;
+        }
+
+        DynValue Index(Table t, DynValue key, int depth)
+        {
+            DynValue v = t.Get(key);
+            DynValue index = t.MetaTable == null ? DynValue.Nil : t.MetaTable.Get("__index");
+            if (!v.IsNil() || depth > 100) return v;
+            if (index.Type == DataType.Table) return Index(index.Table, key, depth + 1);
+            if (index.Type == DataType.Function || index.Type == DataType.ClrFunction)
+                return translator.script.Call(index, DynValue.NewTable(t), key).ToScalar();
+            return v;
+        }
+
+        public void SetMetaTable(LuaTable metaTable)
+        {
+            table.MetaTable = metaTable == null ? null : metaTable.table;
+        }
+
+        /// <summary>MoonSharp's collector owns the table; Lua may still hold it, so nothing to free.</summary>
         public void Dispose() { }
     }
 
     public class LuaEnv : IDisposable
     {
-        public LuaTable Global { get { throw new NotSupportedException("Lua runtime"); } }
-        public LuaTable NewTable() { throw new NotSupportedException("Lua runtime"); }
-        public object[] DoString(string chunk, string chunkName = "chunk", LuaTable env = null) { throw new NotSupportedException("Lua runtime"); }
+        static readonly List<Action<LuaEnv, ObjectTranslator>> s_Initers = new List<Action<LuaEnv, ObjectTranslator>>();
+
+        readonly ObjectTranslator translator;
+
+        static LuaEnv()
+        {
+            // Objects that reach Lua get MoonSharp's reflection descriptors, registered on demand.
+            UserData.RegistrationPolicy = InteropRegistrationPolicy.Automatic;
+        }
+
+        public LuaEnv()
+        {
+            var script = new Script();
+            script.Options.DebugPrint = s => UnityEngine.Debug.Log("LUA: " + s);
+            translator = new ObjectTranslator(script);
+            Global = new LuaTable(translator, script.Globals);
+            script.Globals["CS"] = translator.Namespace("");
+
+            // The generated registration lives in the app's assembly, which this one cannot reference.
+            Type gen = ObjectTranslator.FindType("XLua.CSObjectWrap.XLua_Gen_Initer_Register__");
+            if (gen != null) RuntimeHelpers.RunClassConstructor(gen.TypeHandle);
+            Action<LuaEnv, ObjectTranslator>[] initers;
+            lock (s_Initers) initers = s_Initers.ToArray();
+            foreach (var initer in initers) initer(this, translator);
+        }
+
+        public static void AddIniter(Action<LuaEnv, ObjectTranslator> initer)
+        {
+            lock (s_Initers) s_Initers.Add(initer);
+        }
+
+        public LuaTable Global { get; private set; }
+
+        public LuaTable NewTable()
+        {
+            return new LuaTable(translator, new Table(translator.script));
+        }
+
+        /// <summary>Runs the chunk with env (or the globals) as its _ENV; returns its results.</summary>
+        public object[] DoString(string chunk, string chunkName = "chunk", LuaTable env = null)
+        {
+            DynValue r = translator.script.DoString(chunk, env == null ? null : env.table, chunkName);
+            DynValue[] values = r.Type == DataType.Tuple ? r.Tuple : r.IsVoid() ? new DynValue[0] : new[] { r };
+            var results = new object[values.Length];
+            for (int i = 0; i < values.Length; i++) results[i] = translator.ToCs(values[i], typeof(object));
+            return results;
+        }
+
+        /// <summary>MoonSharp collects its own garbage; there is no C# reference queue to drain.</summary>
         public void Tick() { }
+
         public void Dispose() { }
-    }
-
-    public class ObjectTranslator
-    {
-        public void Push(IntPtr L, object o) { throw new NotSupportedException("Lua runtime"); }
-        public object FastGetCSObj(IntPtr L, int index) { throw new NotSupportedException("Lua runtime"); }
-        public object GetObject(IntPtr L, int index, Type type) { throw new NotSupportedException("Lua runtime"); }
-    }
-
-    public class ObjectTranslatorPool
-    {
-        public static ObjectTranslatorPool Instance { get; } = new ObjectTranslatorPool();
-        public ObjectTranslator Find(IntPtr L) { throw new NotSupportedException("Lua runtime"); }
-    }
-
-    public static class Utils
-    {
-        public static void BeginObjectRegister(Type type, IntPtr L, ObjectTranslator translator, int meta_count, int method_count, int getter_count, int setter_count, int type_id = -1) { throw new NotSupportedException("Lua runtime"); }
-        public static void EndObjectRegister(Type type, IntPtr L, ObjectTranslator translator, LuaDLL.lua_CSFunction csIndexer, LuaDLL.lua_CSFunction csNewIndexer, Type base_type, LuaDLL.lua_CSFunction arrayIndexer, LuaDLL.lua_CSFunction arrayNewIndexer) { throw new NotSupportedException("Lua runtime"); }
-        public static void BeginClassRegister(Type type, IntPtr L, LuaDLL.lua_CSFunction creator, int class_field_count, int static_getter_count, int static_setter_count) { throw new NotSupportedException("Lua runtime"); }
-        public static void EndClassRegister(Type type, IntPtr L, ObjectTranslator translator) { throw new NotSupportedException("Lua runtime"); }
-        public static void RegisterFunc(IntPtr L, int idx, string name, LuaDLL.lua_CSFunction func) { throw new NotSupportedException("Lua runtime"); }
-    }
-}
-
-namespace XLua.LuaDLL
-{
-    public delegate int lua_CSFunction(IntPtr L);
-
-    public static class Lua
-    {
-        public static int lua_gettop(IntPtr L) { throw new NotSupportedException("Lua runtime"); }
-        public static string lua_tostring(IntPtr L, int index) { throw new NotSupportedException("Lua runtime"); }
-        public static void lua_pushstring(IntPtr L, string str) { throw new NotSupportedException("Lua runtime"); }
-        public static int luaL_error(IntPtr L, string message) { throw new NotSupportedException("Lua runtime"); }
     }
 }
