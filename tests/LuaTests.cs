@@ -47,7 +47,7 @@ end
     }
 
     /// <summary>Serves the hotfix content of Lua id cubedev: manifest, bundles, dataset, sound and script.</summary>
-    public static void ServeLua(string manifest, string script = Script)
+    internal static void ServeLua(string manifest, string script = Script)
     {
         App.Serve("hotfix.example/cubedev/cubedev.json", manifest);
         App.Serve("hotfix.example/cubedev/cube_model_unity3d_android", "bundle cube_model\n== cube_model\n.\nbody | MeshRenderer size=(1,1,1)\n");

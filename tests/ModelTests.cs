@@ -15,7 +15,7 @@ public class ModelTests
     public const string Bundle = "bundle model\n== static\n.\npart1 | MeshRenderer size=(2,4,1) sharedMaterials=[Wood]\n";
 
     /// <summary>Serves model id's meta.txt, its texture and its bundle from the model server.</summary>
-    public static void ServeModel(string id, string meta = Meta)
+    internal static void ServeModel(string id, string meta = Meta)
     {
         App.Serve("models.example/AR/" + id + "/meta.txt", meta);
         App.Serve("models.example/AR/" + id + "/wood.png", new Texture2D(64, 32).EncodeToPNG());
