@@ -16,7 +16,6 @@ public class StartTests
         Assert.True(App.IsOpen<HomeView>());
         Assert.Same(GameObject.Find("UIRoot/Canvas").transform, App.Page<HomeView>().transform.parent);
         Assert.Equal(4, GloabalDataManager.dagwWebCount["Cultural_Relic"]);
-        var kept = UnityEngine.SceneManagement.SceneManager.GetActiveScene();
         Assert.Equal(4, Engine.Logs.Count(l => l.message.StartsWith("[Engine] DontDestroyOnLoad")));
         Assert.NotNull(ARManager.Instance);
         Assert.NotNull(AppUIManager.Instance);
