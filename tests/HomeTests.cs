@@ -55,6 +55,32 @@ public class HomeTests
     }
 
     [Fact]
+    public void AnEmptyCategoryShowsNoRowsAndTheOthersStillFill()
+    {
+        App.Fresh();
+        const string empty = "{\"count\":0,\"model\":[]}";
+        App.Serve("www.models.example/Model/classifyForAr?content=1&num=0", empty);
+        App.Serve("www.models.example/Model/classifyForAr?content=3&num=0", empty);
+        App.Serve("www.models.example/Model/classifyForAr?content=2&num=0", App.Catalog(2, 100, 2));
+        App.Serve("models.example/AR/m0101/QRCode/m0101_small.png", Png(300, 200));
+        Engine.LoadScene("MainApp");
+        Engine.Frames(10);
+        Assert.Empty(App.Errors);
+        Assert.Empty(Home.GetComponentsInChildren<DoubleItemView>());
+        Assert.True(Directory.Exists(Path.Combine(App.Persistent, "Thumbnails", "Game")));
+
+        Click("ListView/Buttones/Game");
+        Assert.True(App.Run(() => Showing(0) != null && File.Exists(Path.Combine(App.Persistent, "Thumbnails", "Game", "uuid-0101.png"))));
+        Click("ListView/Buttones/Build");
+        Engine.Frames(10);
+        Assert.Empty(Home.GetComponentsInChildren<DoubleItemView>());
+        Click("ListView/Buttones/Game");
+        Assert.True(App.Run(() => Showing(0) != null));
+        Assert.Equal("Model 101", Field(Showing(0), "ModelName").text);
+        Assert.Empty(App.Errors);
+    }
+
+    [Fact]
     public void PullDownAtTheTopReloadsAndPullUpAtTheBottomShowsTheHint()
     {
         App.Fresh();

@@ -149,7 +149,12 @@ namespace GarlaLia
         {
             ToolSingleManager.SendMessageToNativeToast("正在加载...", 5);
 
-            LoadWebJsonData();
+            if(LoadWebJsonData() == 0)
+            {
+                _scrollView.Setup(0);
+                _scrollView.InternalReload();
+                return;
+            }
             ReloadScrollView();
             
             // After a scene load, the page data is only fetched when the scrollbar sits at 1.
