@@ -89,6 +89,7 @@ public class VuforiaController : MonoBehaviour
         {
             // Guarded by the null check, so repeated calls keep a single instance.
             insVuforiaImgPrefabs = Instantiate(vuforiaImgPrefabs);
+            DontDestroyOnLoad(insVuforiaImgPrefabs);
         }
 
     }

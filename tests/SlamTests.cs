@@ -1,3 +1,4 @@
+using System.Linq;
 using GarlaLia;
 using Kudan.AR;
 using MelroliaEmnu;
@@ -69,6 +70,26 @@ public class SlamTests
         Assert.True(App.IsOpen<HomeView>());
         Assert.True(App.IsOpen<NavigationView>());
         Assert.NotNull(MainProgramController.Instance);
+        Assert.Empty(App.Errors);
+
+        App.OpenAR();
+        Assert.True(App.IsOpen<ARUIPageView>());
+        foreach (var target in new[] { "QRCodeImageTarget", "fairy_t", "cat_t" })
+            Assert.True(GameObject.Find(target).GetComponent<Vuforia.ImageTargetBehaviour>().enabled);
+        App.Server.ClearRequests();
+        App.CameraSeesQr("http://qr.example/a1.html");
+        Settings.Set("targets_in_view", "QRCodeImageTarget");
+        Assert.True(App.RunReal(() => App.Server.Requests.Any(r => r.StartsWith("http://res.example/VersionMD5_android.xml")), 5));
+        Assert.Equal("a1", GloabalDataManager.baseDownloadingInfo.Down_load_url_name);
+        Assert.Empty(App.Errors);
+
+        Settings.Set("targets_in_view", "");
+        Click("Back_BTN");
+        GloabalDataManager.dealOrginalUrl = "m0001";
+        GloabalDataManager._modeShowType = ModelShowType.SlamScene_Display;
+        DownLoadManager.Instance.DownLoad4Dweb();
+        Assert.True(App.Run(() => GameObject.Find("TargetPanel") != null && GloabalDataManager.instance_Qr_code_GO != null && GloabalDataManager.instance_Qr_code_GO.transform.parent.name == "ModelParent"));
+        Assert.Equal("SlamScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Empty(App.Errors);
     }
 

@@ -16,7 +16,7 @@ public class StartTests
         Assert.True(App.IsOpen<HomeView>());
         Assert.Same(GameObject.Find("UIRoot/Canvas").transform, App.Page<HomeView>().transform.parent);
         Assert.Equal(4, GloabalDataManager.dagwWebCount["Cultural_Relic"]);
-        Assert.Equal(4, Engine.Logs.Count(l => l.message.StartsWith("[Engine] DontDestroyOnLoad")));
+        Assert.Equal(4, Engine.Logs.Count(l => l.message.StartsWith("[Engine] DontDestroyOnLoad") && !l.message.EndsWith("ImageTarget(Clone)")));
         Assert.NotNull(ARManager.Instance);
         Assert.NotNull(AppUIManager.Instance);
         Assert.Empty(App.Errors);
