@@ -164,7 +164,7 @@ public class AppUIManager : MonoBehaviour {
 	private void UpdateDeviceInfo() {
 		// batteryLevel is 0 to 1, so 0.42 shows "42%"; on platforms without a battery reading the
 		// value may be -1.
-		_electricTxt.text = (SystemInfo.batteryLevel*100f).ToString()+"%";
+		_electricTxt.text = (SystemInfo.batteryLevel*100f).ToString("G7")+"%";
 		int minute = System.DateTime.Now.Minute;
 		// Minutes are zero-padded and hours are not, so 9:05 shows "9:05".
 		string minuteText = minute < 10 ? "0" + minute.ToString() : minute.ToString();
@@ -325,7 +325,7 @@ public class AppUIManager : MonoBehaviour {
 			value += Time.deltaTime;
 			per = Mathf.InverseLerp(0,time,value);
 			float perTxt = (float)Math.Round(per, 2);
-			_delPercent_txt.text = (perTxt*100f).ToString()+"%";
+			_delPercent_txt.text = (perTxt*100f).ToString("G7")+"%";
 			_del_img.fillAmount = per;
             if (value>= time)
             {

@@ -132,15 +132,15 @@ public class HomeTests
         Assert.True(top.Find("SigWifi_Img").gameObject.activeSelf);
 
         Settings.Set("network", "ReachableViaCarrierDataNetwork");
-        Settings.Set("battery", "0.25");
+        Settings.Set("battery", "0.6");
         Engine.RunSeconds(1.1f);
         Assert.Equal(new[] { true, false, false }, new[] { "SigNet_Img", "SigWifi_Img", "SigErr_Img" }.Select(n => top.Find(n).gameObject.activeSelf));
-        Assert.Equal("25%", top.Find("Electric_Img/ElectricText").GetComponent<Text>().text);
+        Assert.Equal("60%", top.Find("Electric_Img/ElectricText").GetComponent<Text>().text);
 
         TinyTeam.UI.TTUIPage.ClosePage<NavigationTopView>();
         Settings.Set("battery", "0.75");
         Engine.RunSeconds(2.1f);
-        Assert.Equal("25%", top.Find("Electric_Img/ElectricText").GetComponent<Text>().text);
+        Assert.Equal("60%", top.Find("Electric_Img/ElectricText").GetComponent<Text>().text);
     }
 
     [Fact]

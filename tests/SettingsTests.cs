@@ -32,10 +32,10 @@ public class SettingsTests
         Assert.Empty(Directory.GetFileSystemEntries(App.Persistent));
         Assert.Empty(Directory.GetFiles(App.CacheFolder));
         Assert.False(PlayerPrefs.HasKey("CacheData"));
-        Engine.RunSeconds(0.15f);
+        var shown = Enumerable.Range(0, 8).Select(i => { Engine.Frame(); return App.Page<DeleteFileTipPage>().transform.Find("percent").GetComponent<Text>().text; }).ToList();
         var fill = App.Page<DeleteFileTipPage>().transform.Find("CC/fill").GetComponent<Image>().fillAmount;
         Assert.InRange(fill, 0.3f, 0.8f);
-        Assert.EndsWith("%", App.Page<DeleteFileTipPage>().transform.Find("percent").GetComponent<Text>().text);
+        Assert.All(shown, t => Assert.Matches(@"^\d+%$", t));
         Engine.RunSeconds(0.3f);
         Assert.False(App.IsOpen<DeleteFileTipPage>());
         Assert.True(App.IsOpen<SettingPageView>());
@@ -103,8 +103,8 @@ public class SettingsTests
 
         TTUIPage.ShowPage<DownLoadingBarPage>();
         var percent = App.Page<DownLoadingBarPage>().transform.Find("percent").GetComponent<Text>();
-        DownLoadingBarPage.Instance.SetProgressBarValue(0.25f, "u3d文件");
-        Assert.Equal("正在下载u3d文件...25%", percent.text);
+        DownLoadingBarPage.Instance.SetProgressBarValue(0.29f, "u3d文件");
+        Assert.Equal("正在下载u3d文件...29%", percent.text);
         DownLoadingBarPage.Instance.SetProgressBarValue(1f, "u3d文件");
         Assert.Equal("正在解压...", percent.text);
         TTUIPage.ClosePage<DownLoadingBarPage>();

@@ -72,7 +72,7 @@ namespace GarlaLia
             }
             else
             {
-                percent_txt.text = "正在下载" + resInfo + "..." + (cur_percent * 100).ToString() + "%";
+                percent_txt.text = "正在下载" + resInfo + "..." + (cur_percent * 100).ToString("G15") + "%";
 
             }
             return 1;
