@@ -69,6 +69,7 @@ end
         Engine.PressKey(KeyCode.P);
         Assert.True(App.Run(() => File.Exists(Local("cubedev.json"))));
         Assert.True(Engine.Logged("lua start cubedev cube_model_model"));
+        Assert.IsType<MoonSharp.Interpreter.Loaders.FileSystemScriptLoader>(MoonSharp.Interpreter.Script.DefaultOptions.ScriptLoader);
         var model = GloabalDataManager.instance_Qr_Track_GO;
         Assert.True(model.activeSelf);
         Assert.NotNull(model.GetComponent<ShowModleController>());

@@ -64,9 +64,13 @@ public class ShareTests
     public void VideoCountsMinutesAndSecondsAndStopOpensTheRecordersShareScreen()
     {
         App.Start();
-        Settings.Set("sharerec_available", "true");
         App.OpenAR();
         var ar = App.Page<ARUIPageView>();
+        Click(ar, "Video_BTN");
+        Click(ar, "Recording_BTN");
+        Assert.False(Engine.Logged("[ShareREC] share screen"));
+
+        Settings.Set("sharerec_available", "true");
         Click(ar, "Video_BTN");
         Assert.True(Engine.Logged("[ShareREC] start recorder"));
         Assert.True(Engine.Logged("============== onStarted"));

@@ -97,8 +97,9 @@ namespace cn.sharerec
         }
         public static void StopRecorder()
         {
-            IsRecording = false;
             Debug.Log("[ShareREC] stop recorder");
+            if (!IsRecording) return;
+            IsRecording = false;
             OnRecorderStoppedHandler?.Invoke();
         }
         public static void SetText(string text) { Text = text; }

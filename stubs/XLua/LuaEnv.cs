@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
+using MoonSharp.Interpreter.Platforms;
+using System.Reflection;
 
 namespace XLua
 {
@@ -74,6 +76,11 @@ namespace XLua
 
         static LuaEnv()
         {
+            // MoonSharp takes the UnityEngine stand-ins for Unity and makes its Unity asset loader the
+            // scripts' default, which fails with "Error initializing UnityScriptLoader". This is plain
+            // .NET: its platform detection is marked done (not Unity) before MoonSharp first runs, so
+            // the scripts get the file-system loader. The Lua text is handed in, never loaded by name.
+            typeof(PlatformAutoDetector).GetField("m_AutoDetectionsDone", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
             // Objects that reach Lua get MoonSharp's reflection descriptors, registered on demand.
             UserData.RegistrationPolicy = InteropRegistrationPolicy.Automatic;
         }
