@@ -10,8 +10,7 @@ public class ARMatInfor : MonoBehaviour
 {
 
     /// <summary>
-    /// Intensities come in as 0–1 fractions and scale each channel's base color; the alpha color's
-    /// blue channel uses the albedo intensity.
+    /// Intensities come in as 0–1 fractions and scale each channel's base color.
     /// </summary>
     public class MatDataInfo
     {
@@ -53,7 +52,7 @@ public class ARMatInfor : MonoBehaviour
         {
             get
             {
-                Color alpha_color = new Color(_alphaColor.r * alpha_intensity, _alphaColor.g * alpha_intensity, _alphaColor.b * albedo_intensity, alpha_intensity);
+                Color alpha_color = new Color(_alphaColor.r * alpha_intensity, _alphaColor.g * alpha_intensity, _alphaColor.b * alpha_intensity, alpha_intensity);
                 return alpha_color;
             }
             set
@@ -361,6 +360,7 @@ public class ARMatInfor : MonoBehaviour
         if (www_tex.error != null)
         {             
             Debug.Log(texPath + ' ' + www_tex.error);
+            www_tex.Dispose();
             yield break;
         }
         else
@@ -432,6 +432,7 @@ public class ARMatInfor : MonoBehaviour
         if (www_tex.error != null)
         {            
             Debug.Log(net_url + "!!!!!!!! " + www_tex.error);
+            www_tex.Dispose();
             yield break;
         }
 
@@ -502,9 +503,9 @@ public class ARMatInfor : MonoBehaviour
         JsonData glossData = data["gloss"];
         JsonData normalData = data["normal"];
 
-        // Strength is read as a percentage: 80 becomes 0.8, and a missing value stays -1 for
+        // Strength is read as a percentage: 80 becomes 0.8, and a missing value counts as 1 for
         // albedo.
-        albedo.strength = ReturnStrength(albedoData) == -1 ? -1 : (ReturnStrength(albedoData) / 100);
+        albedo.strength = ReturnStrength(albedoData) == -1 ? 1 : (ReturnStrength(albedoData) / 100);
         float[] albedoColor = ReturnColor(albedoData);
         if (albedoColor != null)
         {

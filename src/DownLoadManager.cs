@@ -24,6 +24,7 @@ public class DownLoadManager : MonoBehaviour
     private string baseHotFixUrl = PathHelper.AppHotFixedPath();
     private ModelDataLoader modelDataLoader;
     private static Action jx;
+    private bool dataSetDownloadFailed;
 	void Start () 
 	{
 	    instance = this;
@@ -140,6 +141,7 @@ public class DownLoadManager : MonoBehaviour
     /// <returns></returns>
     private IEnumerator DownloadUpdateFileJson(UrlLuaInfo luaInfo)
     {
+        dataSetDownloadFailed = false;
         //本地路径
         string jsonPath = Application.persistentDataPath + "/" + luaInfo.mainUrlHead;
         string jsonfilePath = jsonPath + "/" + luaInfo.mainUrlHead + ".json";
@@ -177,6 +179,7 @@ public class DownLoadManager : MonoBehaviour
         {
             StreamReader sr_buffer = new StreamReader(jsonfilePath, Encoding.UTF8);
             string json_str = sr_buffer.ReadToEnd();
+            sr_buffer.Dispose();
             JsonData local_parm = JsonMapper.ToObject(json_str);
             List<JsonFileInfo> loc_json_list = new List<JsonFileInfo>();
             JsonData parm_loc = local_parm["FileListAndroid"];
@@ -235,7 +238,7 @@ public class DownLoadManager : MonoBehaviour
                 }
             }
 
-            if (net_json_list.Count > loc_json_list.Count)
+            if (net_json_list.Count > 0)
             {
                 for (int i = 0; i < net_json_list.Count; i++)
                 {
@@ -257,7 +260,7 @@ public class DownLoadManager : MonoBehaviour
                     }
                 }
             }
-            else if (net_json_list.Count < loc_json_list.Count)
+            if (loc_json_list.Count > 0)
             {
                 Debug.LogFormat("^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^");
                 for (int i = 0; i < loc_json_list.Count; i++)
@@ -278,7 +281,6 @@ public class DownLoadManager : MonoBehaviour
 
                 }
             }
-            sr_buffer.Dispose();
             json.Delete();
         }
         else
@@ -299,6 +301,11 @@ public class DownLoadManager : MonoBehaviour
                     yield return StartCoroutine("loadingNetOthFile", net_json_list[i]);
                 }
             }
+        }
+        if (dataSetDownloadFailed)
+        {
+            json_www.Dispose();
+            yield break;
         }
         ToolSingleManager.WriteFileToLocalPath(jsonPath, "file", luaInfo.mainUrlHead + ".json", json_www);
     }
@@ -510,6 +517,9 @@ public class DownLoadManager : MonoBehaviour
         if (www_dat.error != null)
         {
             Debug.LogFormat("www_dat error {0}", dat_url);
+            www_dat.Dispose();
+            TTUIPage.ClosePage<DownLoadingBarPage>();
+            dataSetDownloadFailed = true;
             yield break;
         }
         if (!Directory.Exists(datfilePath))
@@ -532,6 +542,9 @@ public class DownLoadManager : MonoBehaviour
         if (www_xml.error != null)
         {
             Debug.LogFormat("www_dat error {0}", xm_url);
+            www_xml.Dispose();
+            TTUIPage.ClosePage<DownLoadingBarPage>();
+            dataSetDownloadFailed = true;
             yield break;
         }
         File.WriteAllBytes(xmlfilePath, www_xml.bytes);
@@ -560,6 +573,8 @@ public class DownLoadManager : MonoBehaviour
         string xmlUrl = net_url + fileName;
         string locPath = Application.persistentDataPath + "/VersionMD5_android.xml";
         FileInfo t = new FileInfo(locPath);
+        bool bundleDownloadFailed = false;
+        baseInfo.FailDownloadCallback += () => { bundleDownloadFailed = true; };
         WWW xml_w = new WWW(xmlUrl + "?v=" + DateTime.Now.ToString("yyyymmddhhmmss"));
         yield return xml_w;
         if (t.Exists)
@@ -604,6 +619,12 @@ public class DownLoadManager : MonoBehaviour
         {
             yield return StartCoroutine("DownLoadingV2", baseInfo);
 
+        }
+        // A failed bundle download keeps the old list, so the next check downloads the bundle again.
+        if (bundleDownloadFailed)
+        {
+            xml_w.Dispose();
+            yield break;
         }
         ToolSingleManager.WriteFileToLocalPath(Application.persistentDataPath, "file", fileName, xml_w);
     }

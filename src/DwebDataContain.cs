@@ -34,16 +34,16 @@ public class FourDwebItem
     public List<Item> item_list = new List<Item>();
     public FourDwebItem(string webText, Action call)
     {
-        ProcessingTypeWebText(webText);
         this._callback = call;
+        ProcessingTypeWebText(webText);
     }
     /// <summary>
     /// The bool overload selects the parser that also drops entries without a modeluuid.
     /// </summary>
     public FourDwebItem(string webText, Action call, bool dd)
     {
-        ProcessingTypeWebTextNew(webText);
         this._callback = call;
+        ProcessingTypeWebTextNew(webText);
     }
 
     private void ProcessingWebText(string webText)

@@ -70,12 +70,12 @@ public class ItemLoader:MonoBehaviour {
 
 		if(_texture==null){
 			WWW www_tex = new WWW(item.thumbnail_url);
+			yield return www_tex;
 
 			if(www_tex.error!=null){
 				Debug.LogErrorFormat(www_tex.error);
 				yield break;
 			}
-			yield return www_tex;
 			//  由于服务器返回错误时返回的是这个情况
 			const string PngHead = "PNG";
 			Texture2D tex;

@@ -171,12 +171,15 @@ public class ModelDataLoader : MonoBehaviour
             {
                 loadingPersonObj = (GameObject)Instantiate(Resources.Load("melrolia/LoadingPerson"));
                 TTUIPage.ClosePage<DownLoadingBarPage>();
+                www.Dispose();
                 yield break;
             }
             else
             {
+                TTUIPage.ClosePage<DownLoadingBarPage>();
                 ToolSingleManager.ServerResourceError();
                 print(path + " error: " + www.error);
+                www.Dispose();
                 yield break;
             }
         }
@@ -220,6 +223,12 @@ public class ModelDataLoader : MonoBehaviour
                 www.Dispose();
 
                 ResetTargetPos(Dweb_object);
+            }
+            else
+            {
+                www.assetBundle.Unload(false);
+                www.Dispose();
+                TTUIPage.ClosePage<DownLoadingBarPage>();
             }
         }
 

@@ -29,6 +29,7 @@ public class MultyLoadDataSet
         }
         else
         {
+            tracker.DestroyDataSet(set, false);
             Debug.LogErrorFormat("Path : {0}  dataSet Name {1}  is Null", new object[] { Application.streamingAssetsPath, dataSetName });
         }
     }
@@ -54,6 +55,7 @@ public class MultyLoadDataSet
             }
             else
             {
+                tracker.DestroyDataSet(set, false);
                 Debug.LogErrorFormat("Path : {0}  dataSet Name {1}  is Null", new object[] { Application.streamingAssetsPath, data_set_path });
             }
         }

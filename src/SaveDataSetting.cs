@@ -78,7 +78,8 @@ public class SaveDataSetting
                 if (dataSetName.GetAttribute("name").Contains(filename))
                 {
 
-                    dataSetName.InnerText = dtinfo.datName;
+                    dataSetName.SetAttribute("name", dtinfo.datName);
+                    xmlDoc.Save(path);
                     return true;
                 }
             }

@@ -130,6 +130,7 @@ public class ToolSingleManager
                         files[i].Delete();
                     }
                 }
+                direction.Delete(true);
                 return true;
             }
         }
@@ -157,6 +158,10 @@ public class ToolSingleManager
                 {
                     files_mFileInfo[ii].Delete();
                 }
+            }
+            foreach (FileInfo file in Folder.GetFiles("*", SearchOption.AllDirectories))
+            {
+                file.Delete();
             }
             return true;
         }
@@ -299,6 +304,8 @@ public class ToolSingleManager
         catch (Exception ex)
         {
             Debug.LogFormat("error {0}", ex.ToString());
+            www.Dispose();
+            return false;
         }
 		www.Dispose();
         return true;

@@ -19,6 +19,8 @@ public class WebClienter : MonoBehaviour
         {
             byte[] buffer= _client.DownloadData(url);
             string htmlValue = Encoding.UTF8.GetString(buffer);
+            _client.Dispose();
+            _client = null;
             return htmlValue;
 
         }

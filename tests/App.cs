@@ -39,6 +39,7 @@ static class App
         Serve("updates.example/AppVersion.xml", "<version><versionNumber>1.0</versionNumber><androidUrl>http://updates.example/app.apk</androidUrl></version>");
         Serve("res.example/VersionMD5_android.xml", "<files></files>");
         Serve("www.models.example/Model/classifyForAr?content=1&num=0", Catalog(4, 0, 4));
+        for (int i = 1; i <= 4; i++) Thumbnail(i);
         Player.RegisterScenes();
     }
 
@@ -77,6 +78,9 @@ static class App
         Directory.CreateDirectory(Path.GetDirectoryName(file));
         File.WriteAllBytes(file, bytes);
     }
+
+    /// <summary>Serves the list thumbnail of model m000i.</summary>
+    public static void Thumbnail(int i) { Serve(string.Format("models.example/AR/m{0:0000}/QRCode/m{0:0000}_small.png", i), new Texture2D(300, 200).EncodeToPNG()); }
 
     /// <summary>A catalog page: count, then models first..first+n-1 with ids m0001…</summary>
     public static string Catalog(int count, int first, int n)

@@ -57,6 +57,19 @@ public class BundleRuleTests
         DownLoadManager.Instance.DownLoadAssetBundleV2(new BaseDownLoad("gone", AppLoadingBundleType.Common_GO_Bundle, AppRecongnizeType.ReadingQRCode));
         Assert.True(App.Run(() => App.IsOpen<GarlaLia.ResErrorTipPage>()));
         Assert.False(File.Exists(Saved("gone")));
+
+        // a failed update keeps the saved list, so the next check downloads the bundle again
+        File.WriteAllText(Path.Combine(App.Persistent, "VersionMD5_android.xml"), BundleTests.Md5("gone=1"));
+        File.WriteAllText(Saved("gone"), "bundle x\n== gone\n.\n");
+        App.Serve("res.example/VersionMD5_android.xml", BundleTests.Md5("gone=2"));
+        TinyTeam.UI.TTUIPage.ClosePage<GarlaLia.ResErrorTipPage>();
+        DownLoadManager.Instance.DownLoadAssetBundleV2(new BaseDownLoad("gone", AppLoadingBundleType.Common_GO_Bundle, AppRecongnizeType.ReadingQRCode));
+        Assert.True(App.Run(() => App.IsOpen<GarlaLia.ResErrorTipPage>()));
+        Engine.Frames(2);
+        App.Serve("res.example/gone_unity3d_android", "bundle x\n== gone\n.\n");
+        DownLoadManager.Instance.DownLoadAssetBundleV2(new BaseDownLoad("gone", AppLoadingBundleType.Common_GO_Bundle, AppRecongnizeType.ReadingQRCode));
+        Assert.True(App.Run(() => GloabalDataManager.instance_Qr_code_GO != null));
+        Assert.Equal(3, Requests("gone"));
     }
 
     [Fact]
@@ -88,7 +101,7 @@ public class BundleRuleTests
         Assert.True(SaveDataSetting.UpdateXmlDataSet(new DatInfo(1, "setA2"), "set"));
         var doc = new XmlDocument(); doc.Load(Path.Combine(App.Persistent, "data.xml"));
         var entries = doc.SelectNodes("objects/dataSetName").Cast<XmlElement>().ToList();
-        Assert.Equal(new[] { "setA", "/data/setB.xml" }, entries.Select(e => e.GetAttribute("name")));
+        Assert.Equal(new[] { "setA2", "/data/setB.xml" }, entries.Select(e => e.GetAttribute("name")));
         Assert.Equal(new[] { "1", "0" }, entries.Select(e => e.GetAttribute("type")));
     }
 

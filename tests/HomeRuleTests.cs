@@ -20,6 +20,8 @@ public class HomeRuleTests
         Assert.Equal(1, ToolSingleManager.CalculateCurWebRemaiNum(25));
 
         App.Fresh();
+        File.WriteAllText(Path.Combine(App.Dir, "file"), "");
+        Assert.False(ToolSingleManager.WriteFileToLocalPath(Path.Combine(App.Dir, "file"), "file", "x", new WWW("http://res.example/x")));
         App.Serve("www.models.example/Model/classifyForAr?content=1&num=0", App.Catalog(12, 0, 12));
         Engine.LoadScene("MainApp");
         Engine.Frames(5);
@@ -82,6 +84,8 @@ public class HomeRuleTests
     public void AResponseThatIsNotAPngShowsThePlaceholder()
     {
         App.Start();
+        Assert.True(App.Run(() => Directory.GetFiles(Path.Combine(App.Persistent, "Thumbnails"), "*.png", SearchOption.AllDirectories).Length == 4));
+        int cache = PlayerPrefs.GetInt("CacheData");
         var loader = Loader(out var dir);
         var image = loader.transform.Find("Image").GetComponent<Image>();
         App.Serve("models.example/AR/m8/QRCode/m8_small.png", "server error");
@@ -91,6 +95,13 @@ public class HomeRuleTests
         Assert.True(App.Run(() => image.sprite != null));
         Assert.Equal("errorThum", image.sprite.texture.name);
         Assert.False(File.Exists(dir + "uuid-8.png"));
-        Assert.False(PlayerPrefs.HasKey("CacheData"));
+        Assert.Equal(cache, PlayerPrefs.GetInt("CacheData"));
+
+        var failed = Loader(out dir);
+        failed.StartCoroutine(failed.DownLoadingInfo(new Item { thumbnail_url = "http://models.example/AR/m7/QRCode/m7_small.png", uIdHash = "uuid-7", modelName = "M", userName = "u" }));
+        Assert.True(App.Run(() => App.Errors.Count > 0));
+        Assert.Equal("", failed.transform.Find("ModelName").GetComponent<Text>().text);
+        failed.GetComponent<Button>().onClick.Invoke();
+        Assert.True(App.IsOpen<ResErrorTipPage>());
     }
 }

@@ -9,7 +9,6 @@ using Xunit;
 
 public class HomeTests
 {
-    static byte[] Png(int w, int h) { return new Texture2D(w, h).EncodeToPNG(); }
     static Transform Home { get { return App.Page<HomeView>().transform; } }
     static Text Field(ItemLoader l, string child) { return l.transform.Find(child).GetComponent<Text>(); }
     static ItemLoader Showing(int index) { return Home.GetComponentsInChildren<ItemLoader>().FirstOrDefault(l => l._index == index && Field(l, "ModelName").text != ""); }
@@ -23,7 +22,7 @@ public class HomeTests
         App.Serve("www.models.example/Model/classifyForAr?content=1&num=0", App.Catalog(24, 12, 12));
         App.Serve("www.models.example/Model/classifyForAr?content=1&num=1", App.Catalog(24, 0, 12));
         App.Serve("www.models.example/Model/classifyForAr?content=2&num=0", App.Catalog(2, 100, 2));
-        App.Serve("models.example/AR/m0001/QRCode/m0001_small.png", Png(300, 200));
+        foreach (var i in Enumerable.Range(1, 24).Concat(new[] { 101, 102 })) App.Thumbnail(i);
         Engine.LoadScene("MainApp");
 
         Assert.True(App.Run(() => Showing(0) != null));
@@ -62,7 +61,8 @@ public class HomeTests
         App.Serve("www.models.example/Model/classifyForAr?content=1&num=0", empty);
         App.Serve("www.models.example/Model/classifyForAr?content=3&num=0", empty);
         App.Serve("www.models.example/Model/classifyForAr?content=2&num=0", App.Catalog(2, 100, 2));
-        App.Serve("models.example/AR/m0101/QRCode/m0101_small.png", Png(300, 200));
+        App.Thumbnail(101);
+        App.Thumbnail(102);
         Engine.LoadScene("MainApp");
         Engine.Frames(10);
         Assert.Empty(App.Errors);

@@ -129,7 +129,30 @@ end
         Sync();
         Assert.False(File.Exists(Local("old.txt")));
         Assert.True(File.Exists(Local("cubedev.lua")));
+
+        File.WriteAllText(Local("old.txt"), "old");
+        File.WriteAllText(Local("cubedev.json"), File.ReadAllText(Local("cubedev.json")).Replace("]}", "," + Entry("old.txt", "1", "txt", "") + "]}"));
+        changed = changed.Concat(new[] { Entry("new.txt", "1", "txt", "") }).ToArray();
+        ServeLua(Manifest(changed));
+        App.Serve("hotfix.example/cubedev/new.txt", "new");
+        Sync();
+        Assert.True(File.Exists(Local("new.txt")));
+        Assert.False(File.Exists(Local("old.txt")));
         Assert.Empty(App.Errors);
+
+        // a dataset whose xml fails is fetched again on the next run
+        changed = changed.Select(e => e.Replace("\"cubedev.dat\",\"time\":\"1\"", "\"cubedev.dat\",\"time\":\"2\"")).ToArray();
+        ServeLua(Manifest(changed));
+        File.Delete(Path.Combine(App.Dir, "server", "hotfix.example", "cubedev", "cubedev.xml"));
+        Engine.ClearLogs();
+        DownLoadManager.Instance.DownLoadForLua(new UrlLuaInfo("cubedev"));
+        Assert.True(App.Run(() => Engine.Logged("lua start")));
+        Engine.Frames(2);
+        XluaSingler.Instance.RestLua();
+        DownLoadManager.Instance.DestoryInstanceGameObject();
+        ServeLua(Manifest(changed));
+        Sync();
+        Assert.True(File.Exists(Local("cubedev.xml")));
     }
 
     [Fact]

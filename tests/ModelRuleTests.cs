@@ -29,9 +29,11 @@ public class ModelRuleTests
         var infor = Materials("m5");
         var json = JsonMapper.ToObject("{" +
             "\"Glass\":{\"alpha\":{\"strength\":40,\"color\":[10,20,30],\"map\":\"a.png\"},\"albedo\":{\"strength\":80,\"color\":[255,0,0]},\"reflectivity\":{\"strength\":50,\"color\":[0,255,0],\"map\":\"s.png\"},\"gloss\":{},\"normal\":{}}," +
-            "\"Plain\":{\"alpha\":{},\"albedo\":{},\"reflectivity\":{},\"gloss\":{},\"normal\":{}}}");
-        infor.StartCoroutine(infor.LoadingMat(new List<string> { "Glass", "Plain" }, json));
-        Assert.True(App.Run(() => infor.ReturnMaterial("Glass") != null && infor.ReturnMaterial("Plain") != null));
+            "\"Plain\":{\"alpha\":{},\"albedo\":{},\"reflectivity\":{},\"gloss\":{},\"normal\":{}}," +
+            "\"Tint\":{\"alpha\":{\"strength\":50,\"color\":[0,0,0]},\"albedo\":{\"strength\":100,\"color\":[0,0,255]},\"reflectivity\":{},\"gloss\":{},\"normal\":{}}}");
+        infor.StartCoroutine(infor.LoadingMat(new List<string> { "Glass", "Plain", "Tint" }, json));
+        Assert.True(App.Run(() => infor.ReturnMaterial("Glass") != null && infor.ReturnMaterial("Tint") != null));
+        Near(new Color(0f, 0f, 0.5f, 0.5f), infor.ReturnMaterial("Tint").GetColor("_Color"));
 
         var glass = infor.ReturnMaterial("Glass");
         Assert.Equal("Marmoset/Mobile/Transparent/Simple Glass/Bumped Specular IBL", glass.shader.name);
@@ -45,6 +47,7 @@ public class ModelRuleTests
         Assert.Equal("Marmoset/Mobile/Bumped Specular IBL", plain.shader.name);
         Assert.Equal(0f, plain.GetFloat("_SpecInt"));
         Near(new Color(0f, 0f, 0f, 1f), plain.GetColor("_SpecColor"));
+        Near(Color.white, plain.GetColor("_Color"));
         Assert.Null(plain.GetTexture("_MainTex"));
     }
 

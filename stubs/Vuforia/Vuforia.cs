@@ -196,6 +196,7 @@ namespace Vuforia
     {
         readonly List<DataSet> m_Active = new List<DataSet>();
         public DataSet CreateDataSet() { return new DataSet(); }
+        public bool DestroyDataSet(DataSet set, bool destroyTrackables) { m_Active.Remove(set); return true; }
         /// <summary>Gives each target of the set that is not in the scene yet an object with an ImageTargetBehaviour.</summary>
         public bool ActivateDataSet(DataSet set)
         {
