@@ -158,7 +158,8 @@ public class CatEvent : MonoBehaviour {
     /// </summary>
     void Clean () {
         if(itemList.Count > 0) {
-            for(int i = 0; i < itemList.Count; i++) {
+            // Backwards, so a removal does not skip the next entry.
+            for(int i = itemList.Count - 1; i >= 0; i--) {
                 if(itemList[i] == null) {
                     itemList.RemoveAt(i);
                     continue;

@@ -107,7 +107,7 @@ public class CrowTshitScript : MonoBehaviour {
 		// off.
 		mUI.GetComponentInChildren<Toggle>().isOn = false;
 		transform.localScale = originalScale;
-		transform.localRotation = new Quaternion(0,0,0,0);
+		transform.localRotation = Quaternion.identity;
 		transform.GetChild(1).gameObject.SetActive(false);
 		mAll.transform.GetChild(2).GetChild(0).gameObject.SetActive(true);
 		mAll.transform.GetChild(3).gameObject.SetActive(true);

@@ -34,7 +34,8 @@ public class DragCtr : MonoBehaviour {
                 ray = GameObject.FindGameObjectWithTag("MainCamera").transform.GetChild(0).GetComponent<Camera>().ScreenPointToRay(mTouch.position);
                 hit = new RaycastHit();
 
-                if (Physics.Raycast(ray, out hit))
+                // A held pick keeps following the finger after it slides off the collider.
+                if (Physics.Raycast(ray, out hit) || pickedObject != null)
                 {
                     Drag();
                 }
@@ -93,12 +94,13 @@ public class DragCtr : MonoBehaviour {
             Touch newTouch1 = Input.GetTouch(0);
             Touch newTouch2 = Input.GetTouch(1);
 
-            // When the second finger lands, only the baseline is stored, so the first pinch frame
-            // cannot jump.
+            // When the second finger lands, the baseline is stored and the one-finger drag ends, so
+            // neither the first pinch frame nor the finger left after the pinch can jump.
             if(newTouch2.phase == TouchPhase.Began)
             {
                 oldTouch2 = newTouch2;
                 oldTouch1 = newTouch1;
+                pickedObject = null;
                 return;
             }
 

@@ -182,7 +182,8 @@ public class DrumEvent : MonoBehaviour {
 	}
 
 	IEnumerator _CreateFX(GameObject pre, Vector3 pos, float time, Quaternion rotation) {
-		GameObject go = Instantiate(pre, pos, Quaternion.LookRotation(Vector3.up));
+		// Without a rotation (the all-zero default) the effect faces up.
+		GameObject go = Instantiate(pre, pos, rotation.Equals(new Quaternion()) ? Quaternion.LookRotation(Vector3.up) : rotation);
 		go.transform.SetParent(father);
 		yield return new WaitForSeconds(time);
 		Destroy(go);

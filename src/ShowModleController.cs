@@ -353,10 +353,15 @@ public class ShowModleController : MonoBehaviour
     {
         // Image control stops at once, and screen control starts only when the 0.75 s move
         // finishes. In between, no gestures run. SetUpdate(true) runs the tween on unscaled time.
-        VuforiaController.Instance.LostImgTarget();
+        if (VuforiaController.Instance != null)
+        {
+            VuforiaController.Instance.LostImgTarget();
+        }
         Debug.LogFormat("***********************************  camera start pos");
         isControllOnImg = false;
         SetDwebMoveToV3();
+        // The other move's tweens stop, so their OnComplete does not switch the control mode back.
+        transform.DOKill();
         Tween tween;
         if (_roation != new Vector3(-1, -1, -1))
         {
@@ -384,6 +389,7 @@ public class ShowModleController : MonoBehaviour
         if (start_postion != transform.position)
         {
             isControllOnScreen = false;
+            transform.DOKill();
             Tween tween = transform.DOMove(start_postion, .75f);
             transform.DORotate(start_eulerAngle, .6f);
             transform.localScale = start_scale;

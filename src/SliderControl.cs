@@ -139,7 +139,7 @@ public class SliderControl : MonoBehaviour
         mToggles[7].isOn = false;
       HideOther(true);
       transform.parent.parent.GetChild(2).transform.localScale = Vector3.one;
-      transform.parent.parent.GetChild(2).transform.localRotation = new Quaternion(0,0,0,0) ;
+      transform.parent.parent.GetChild(2).transform.localRotation = Quaternion.identity ;
     }
 
     public void UIanimation()

@@ -104,6 +104,10 @@ public class XluaSingler : MonoBehaviour
         luaUpdate = null;
         luaOnDestory = null;
 
+        if (luaEnv != null)
+        {
+            luaEnv.Dispose();
+        }
         luaEnv = null;
 
         //停止所有协程
@@ -138,7 +142,8 @@ public class XluaSingler : MonoBehaviour
 
         byte[] fileData = CustomLoaderMethod(luaFileName);
 
-        var sc = Encoding.ASCII.GetString(fileData);
+        // A missing lua file runs as an empty script.
+        var sc = Encoding.UTF8.GetString(fileData ?? new byte[0]);
 
         Debug.LogFormat("!!!!! lua value = {0}", sc);
         //执行lua代码文本，之后取出其中的start、update、ondestroy函数
@@ -167,11 +172,13 @@ public class XluaSingler : MonoBehaviour
     private IEnumerator LoadSoundClip()
     {
         string path = "file://" + Application.persistentDataPath + "/" + _MainDirName + "/" + musicfileName;
+        // Read before the wait, as a second call overwrites the field.
+        string goName = soundsGoName;
 
         WWW wwwRes = new WWW(path);
         yield return wwwRes;
 
-        GameObject pp = GameObject.Find(soundsGoName);
+        GameObject pp = GameObject.Find(goName);
 
         AudioSource sse = pp.AddComponent<AudioSource>();
 
@@ -198,6 +205,15 @@ public class XluaSingler : MonoBehaviour
         if (scriptEnv != null)
         {
             scriptEnv.Dispose();
+        }
+
+        luaStart = null;
+        luaUpdate = null;
+        luaOnDestory = null;
+
+        if (luaEnv != null)
+        {
+            luaEnv.Dispose();
         }
     }
 }

@@ -233,12 +233,14 @@ public class ZxingQRManager : MonoBehaviour
         {
             //线程休眠秒数
             Thread.Sleep(200);
-            if (QCARoutput != null)
+            // The main thread replaces or clears the field, so one frame is read once.
+            Image frame = QCARoutput;
+            if (frame != null)
             {
                 try
                 {
                     // decode the current frame
-                    var result = _barcodeReader.Decode(QCARoutput.Pixels, QCARoutput.BufferWidth, QCARoutput.BufferHeight, RGBLuminanceSource.BitmapFormat.Gray8);
+                    var result = _barcodeReader.Decode(frame.Pixels, frame.BufferWidth, frame.BufferHeight, RGBLuminanceSource.BitmapFormat.Gray8);
                     if (result != null)
                     {
                         print("QR Code  Result value is : " + result.Text);
@@ -293,10 +295,8 @@ public class ZxingQRManager : MonoBehaviour
     {
         if (!is_RegisterFormat)
         {
-            // Retries registration each frame until it holds, but marks it registered without
-            // checking the result.
-            CameraDevice.Instance.SetFrameFormat(IMAGE_PIXEL_FORMAT, true);
-            is_RegisterFormat = true;
+            // Retries registration each frame until it holds.
+            is_RegisterFormat = CameraDevice.Instance.SetFrameFormat(IMAGE_PIXEL_FORMAT, true);
         }
 
         if (QRCodeTrackableEventHandler.isCatchQRImag && isOnce == true)

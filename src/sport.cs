@@ -174,8 +174,8 @@ public class sport : MonoBehaviour
             angle = UnityEngine.Random.Range(10,45);
         }
         // Throws speed up with the score. With count 0 the camera distance is divided by 3, and
-        // with count 20 by 1.2.
-        float speed = Vector3.Distance(man.transform.position, this.cam.transform.position) / (3 - count * 0.09f);
+        // with count 20 by 1.2; from count 30 on it stays divided by 0.3, ten times the start.
+        float speed = Vector3.Distance(man.transform.position, this.cam.transform.position) / Mathf.Max(3 - count * 0.09f, 0.3f);
         // The speed never starts below 100 and then drops by 10 per second of flight.
         speed = speed < 100 ? 100 : speed;
         float distanceToTarget = Vector3.Distance(ball.position, target.position);

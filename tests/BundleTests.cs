@@ -67,6 +67,9 @@ public class BundleTests
         App.Serve("res.example/fairy_t_2017_unity3d_android", Bundle("fairy_t_2017"));
         App.OpenAR();
         var shirt = GameObject.Find("fairy_t").transform;
+        Object.Instantiate(PrefabText.ParsePrefab(". | ImageTargetBehaviour m_TrackableName=drum_t | MelroliaTshritImageTrackableEventHandler tshrit_Type=Drum_Black_T\n", "drum_t"));
+        Settings.Set("targets_in_view", "drum_t");
+        Engine.Frames(2);
 
         Settings.Set("targets_in_view", "fairy_t");
         Assert.True(App.Run(() => GloabalDataManager.instance_Tshrit_GO != null && File.Exists(Saved("fairy_t_2017"))));

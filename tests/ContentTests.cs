@@ -194,6 +194,10 @@ public class ContentTests
         Engine.SetMousePosition(cam.WorldToScreenPoint(hit.position));
         Engine.SetMouse(0, true);
         Assert.True(App.Run(() => Digits() == "1", 500));
+        var frames = new int[36];
+        for (int n = 2; n <= 35; n++)
+            Assert.True(App.Run(() => { Engine.SetMousePosition(cam.WorldToScreenPoint(hit.position)); frames[n]++; return Digits() == n.ToString(); }, 1000));
+        Assert.True(frames[35] < frames[2] / 2);
         Engine.SetMouse(0, false);
         Assert.False(sport.runToScreen);
         Engine.Frame();
@@ -322,6 +326,7 @@ level | text
         crow.Reset();
         Assert.Equal(new[] { false, true }, new[] { "t1", "t2" }.Select(t => misc.Find("crowUI/panel/" + t).GetComponent<Toggle>().isOn));
         Assert.Equal(Vector3.one, misc.Find("crow").localScale);
+        Assert.Equal(Quaternion.identity, misc.Find("crow").localRotation);
         Assert.False(at("crow/part1").activeSelf);
         Assert.True(at("all/c2/c20").activeSelf && at("all/c3").activeSelf);
 

@@ -15,7 +15,8 @@ count = 0
 function start()
     self._MainDirName = 'cubedev'
     self:AddResoundList('cube_model_model', 'click.wav')
-    CS.UnityEngine.Debug.Log('lua start ' .. self._MainDirName .. ' ' .. cube_model_model.name)
+    self:AddResoundList('cube_model_model/body', 'click.wav')
+    CS.UnityEngine.Debug.Log('lua 开始 ' .. self._MainDirName .. ' ' .. cube_model_model.name)
 end
 function update()
     count = count + 1
@@ -68,7 +69,7 @@ end
         ServeLua(Manifest(Entries));
         Engine.PressKey(KeyCode.P);
         Assert.True(App.Run(() => File.Exists(Local("cubedev.json"))));
-        Assert.True(Engine.Logged("lua start cubedev cube_model_model"));
+        Assert.True(Engine.Logged("lua 开始 cubedev cube_model_model"));
         Assert.IsType<MoonSharp.Interpreter.Loaders.FileSystemScriptLoader>(MoonSharp.Interpreter.Script.DefaultOptions.ScriptLoader);
         var model = GloabalDataManager.instance_Qr_Track_GO;
         Assert.True(model.activeSelf);
@@ -81,6 +82,7 @@ end
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<ImageTargetBehaviour>(), t => t.TrackableName == "cubedev" && t.GetComponent<TrackImageListenner>() != null);
         Assert.True(App.Run(() => model.GetComponent<AudioSource>() != null));
         Assert.Equal(0.5f, model.GetComponent<AudioSource>().clip.length, 3);
+        Assert.True(App.Run(() => model.transform.Find("body").GetComponent<AudioSource>() != null));
 
         Engine.Frame();
         int n = int.Parse(ui.name.Substring("cube_ui_".Length));
@@ -146,7 +148,7 @@ end
         File.Delete(Path.Combine(App.Dir, "server", "hotfix.example", "cubedev", "cubedev.xml"));
         Engine.ClearLogs();
         DownLoadManager.Instance.DownLoadForLua(new UrlLuaInfo("cubedev"));
-        Assert.True(App.Run(() => Engine.Logged("lua start")));
+        Assert.True(App.Run(() => Engine.Logged("lua 开始")));
         Engine.Frames(2);
         XluaSingler.Instance.RestLua();
         DownLoadManager.Instance.DestoryInstanceGameObject();

@@ -101,6 +101,9 @@ namespace Vuforia
             stirng_Bundle_name = bundleName + "_2017";
             BaseDownLoad down = new BaseDownLoad(stirng_Bundle_name, MelroliaEmnu.AppLoadingBundleType.Tshrit_TrackImage_Bundle, MelroliaEmnu.AppRecongnizeType.ReadingImageTarget);
           
+            // Clearing the flag as the download starts stops repeated found events from starting a
+            // second one; a shirt with no bundle leaves it set for the next shirt.
+            isCanRecongnizeTshritImg = false;
             // On success the flag is set false again, so this handler does not request a bundle
             // again.
             down.SuccessDownloadCallback += new Action(() =>
@@ -125,13 +128,11 @@ namespace Vuforia
                 collider.enabled = true;
             }
             // A bundle is requested only when no shirt model exists, no download is running and
-            // the flag still allows it. Clearing the flag before the call stops repeated found
-            // events from starting a second download.
+            // the flag still allows it. Downing clears the flag when it starts a download.
             if (GloabalDataManager.instance_Tshrit_GO == null)
             {
                 if (!GloabalDataManager.isDownLoading && isCanRecongnizeTshritImg)
                 {
-                    isCanRecongnizeTshritImg = false;
                     this.DownloadingTshritBundle();
                 }
             }

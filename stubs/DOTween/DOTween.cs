@@ -1,6 +1,7 @@
 // Replacement for DOTween, written from its callers: DOMove, DORotate and DOScale move a Transform
 // to the end value over the given seconds, frame by frame, with the chosen ease; SetEase,
-// SetUpdate and OnComplete chain, and OnComplete runs when the tween ends.
+// SetUpdate and OnComplete chain, and OnComplete runs when the tween ends; DOKill stops a
+// Transform's running tweens.
 using System;
 using System.Collections.Generic;
 using Stubs;
@@ -80,6 +81,12 @@ namespace DG.Tweening
             s_Tweens.Add(t);
             return t;
         }
+        internal static int Kill(Transform target, bool complete)
+        {
+            var running = s_Tweens.FindAll(t => t.target == target && !t.finished);
+            foreach (var t in running) t.Kill(complete);
+            return running.Count;
+        }
     }
 
     public static class ShortcutExtensions
@@ -100,6 +107,7 @@ namespace DG.Tweening
             return DOTween.Add(target, duration, () => from = target.localScale, t => target.localScale = Vector3.LerpUnclamped(from, endValue, t));
         }
         public static Tweener DOScale(this Transform target, float endValue, float duration) { return DOScale(target, Vector3.one * endValue, duration); }
+        public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target.transform, complete); }
     }
 
     public static class TweenSettingsExtensions
