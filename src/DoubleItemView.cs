@@ -47,12 +47,12 @@ public class DoubleItemView : InfinityBaseItem
                 }
             }
         }
-        Item headI = GarlaLia.HomeView.Instance.GetWebDataContain.totalItemList[data.a_next];
-        Item endI = GarlaLia.HomeView.Instance.GetWebDataContain.totalItemList[data.a_curr];
+        Item headI = GarlaLia.HomeView.Instance.GetWebDataContain.totalItemList[data.a_curr];
+        Item endI = GarlaLia.HomeView.Instance.GetWebDataContain.totalItemList[data.a_next];
         ItemLoader head_cs = item01.GetComponent<ItemLoader>();
         ItemLoader end_cs = item02.GetComponent<ItemLoader>();
-        head_cs._index = data.a_next;
-        end_cs._index = data.a_curr;
+        head_cs._index = data.a_curr;
+        end_cs._index = data.a_next;
         head_cs.SavePath = getModelTypeDirectoryName();
         end_cs.SavePath = getModelTypeDirectoryName();
         head_cs.stopDown();

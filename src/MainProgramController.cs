@@ -84,12 +84,10 @@ public class MainProgramController : MonoBehaviour {
     {
         if (GloabalDataManager.versionInfo != null)
         {
-            string localVersion = UnityEngine.Application.version.Replace(".", string.Empty);
-            int leaveVersionIndex = int.Parse(localVersion);
-            string netVersion = GloabalDataManager.versionInfo.version.Replace(".", string.Empty);
-            int netVersionIndex = int.Parse(netVersion);
+            string localVersion = UnityEngine.Application.version;
+            string netVersion = GloabalDataManager.versionInfo.version;
 
-            if (leaveVersionIndex >= netVersionIndex)
+            if (new System.Version(localVersion) >= new System.Version(netVersion))
             {
                 return true;
             }

@@ -121,6 +121,9 @@ public class WuKongView : MonoBehaviour {
     /// </summary>
     public void StopVoice () {
         _voice.Stop();
+        // A stopped narration is no longer paused, so the voice toggle starts over as playing.
+        voicestate = 1;
+        voice_btn.sprite = _startVoice;
         Debug.LogFormat("停止 {0}" , _voice.isPlaying); 
     }
 

@@ -9,7 +9,9 @@ public class text : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-        sp = new Sprite[5];
+        // Five empty slots only when none were assigned in the editor.
+        if (sp == null || sp.Length == 0)
+            sp = new Sprite[5];
        
 	}
 	

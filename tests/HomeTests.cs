@@ -27,6 +27,7 @@ public class HomeTests
 
         Assert.True(App.Run(() => Showing(0) != null));
         var first = Showing(0);
+        Assert.Same(first.GetComponentInParent<DoubleItemView>().item01, first.gameObject);
         Assert.Equal("Model 1", Field(first, "ModelName").text);
         Assert.Equal("by author1", Field(first, "UserName").text);
         Assert.Equal("10", Field(first, "LikeCount").text);
@@ -74,6 +75,8 @@ public class HomeTests
         Click("ListView/Buttones/Build");
         Engine.Frames(10);
         Assert.Empty(Home.GetComponentsInChildren<DoubleItemView>());
+        Click("ListView/Buttones/Portait");
+        Assert.True(App.IsOpen<SerErrorTipPage>());
         Click("ListView/Buttones/Game");
         Assert.True(App.Run(() => Showing(0) != null));
         Assert.Equal("Model 101", Field(Showing(0), "ModelName").text);
@@ -115,6 +118,8 @@ public class HomeTests
         Engine.SetTouches(new Touch { phase = TouchPhase.Ended, position = new Vector2(500, 700) });
         Engine.Frame();
         Assert.False(refresh.Find("Hint").gameObject.activeSelf);
+        App.Serve("www.models.example/Model/classifyForAr?content=1&num=1", "");
+        Assert.False(App.Page<HomeView>().UpdataDateSuccess());
         Assert.Empty(App.Errors);
     }
 

@@ -33,6 +33,7 @@ public class ShareTests
         Assert.False(photo.isActive());
         var jpg = Assert.Single(Directory.GetFiles(Dcim));
         Assert.StartsWith("MelroliaCode_", Path.GetFileName(jpg));
+        Assert.DoesNotContain(":", Path.GetFileName(jpg));
         var image = StbImageSharp.ImageResult.FromMemory(File.ReadAllBytes(jpg));
         Assert.Equal(480, image.Height);
         var shared = (string)ShareSdkHandleManager.ssdk.LastShown.GetContent()["imagePath"];
@@ -57,6 +58,14 @@ public class ShareTests
         Click(photo, "Frame/CancelShare");
         Assert.False(photo.isActive());
         Assert.Single(Directory.GetFiles(Dcim));
+
+        Settings.Set("platform", "IPhonePlayer");
+        int scans = Engine.Logs.Count(l => l.message.Contains("scanMedia"));
+        TinyTeam.UI.TTUIPage.ShowPage<PhotoViewPage>();
+        Engine.Frames(3);
+        Click(photo, "Frame/Share");
+        Assert.False(photo.isActive());
+        Assert.Equal(scans, Engine.Logs.Count(l => l.message.Contains("scanMedia")));
         Assert.Empty(App.Errors);
     }
 

@@ -205,9 +205,9 @@ namespace GarlaLia{
 		}
 
 		private void onclickPut(){
-				// A new handler is added on every tap, so repeated placements stack duplicate
-				// handlers on LoseTactingHandle.
-				SlamController.Instance.LoseTactingHandle += () => {
+				// Each tap replaces the handler, so repeated placements keep a single handler on
+				// LoseTactingHandle.
+				SlamController.Instance.LoseTactingHandle = () => {
 
 					put_BTN.SetActive(true);
 					rePut_BTN.SetActive(false);

@@ -209,8 +209,8 @@ namespace GarlaLia
         }
 
         /// <summary>
-        /// Returns 0 when the server lists no models, 1 after storing the category count in memory
-        /// and in PlayerPrefs.
+        /// Returns 0 when the server does not answer or lists no models, 1 after storing the
+        /// category count in memory and in PlayerPrefs.
         /// </summary>
         private int LoadWebJsonData() {
             // The first call skips saving the scroll position, since nothing has been shown yet;
@@ -228,6 +228,12 @@ namespace GarlaLia
             GloabalDataManager.valroviaModelType = _modelDataType;
             string url = baseHttp + getModelTypeIndex(_modelDataType).ToString() + "&num="+ 0;
             string url_web_json_value = _webClienterCS.WebHtmlValue(url,_modelDataType);
+            if(url_web_json_value == string.Empty)
+            {
+                Debug.LogFormat("服务器未响应");
+                TTUIPage.ShowPage<SerErrorTipPage>();
+                return 0;
+            }
             JsonReader reader = new JsonReader(url_web_json_value);
             JsonData jsData = JsonMapper.ToObject(reader);
                //数据到底
@@ -339,6 +345,10 @@ namespace GarlaLia
         {
             string url = baseHttp + getModelTypeIndex(_modelDataType).ToString() + "&num="+ 1;
             string url_web_json_value = _webClienterCS.WebHtmlValue(url,_modelDataType);
+            if(url_web_json_value == string.Empty)
+            {
+                return false;
+            }
             JsonReader reader = new JsonReader(url_web_json_value);
             JsonData jsData = JsonMapper.ToObject(reader);
             JsonData CountData = jsData["count"] as JsonData; 

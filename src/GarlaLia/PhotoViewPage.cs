@@ -176,7 +176,7 @@ namespace GarlaLia
 
         private void SaveImgToGallery()
         {
-            string date = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            string date = System.DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss");
             string name = "MelroliaCode_" + date + ".jpg";
             Debug.LogFormat("save date {0}", date);
             string fileSavePath = string.Empty;
@@ -201,9 +201,13 @@ namespace GarlaLia
 
             
             // Calls the static scanMedia on this Android class with the saved path.
-            // AndroidJavaClass works only on Android.
-            AndroidJavaClass mainActivity = new AndroidJavaClass("com.ryanwebb.androidscreenshot.MainActivity");
-            mainActivity.CallStatic<bool>("scanMedia",fileSavePath);
+            // AndroidJavaClass works only on Android, so other platforms skip the scan.
+            if (Application.platform == RuntimePlatform.Android)
+            {
+                AndroidJavaClass mainActivity = new AndroidJavaClass("com.ryanwebb.androidscreenshot.MainActivity");
+                mainActivity.CallStatic<bool>("scanMedia",fileSavePath);
+                mainActivity.Dispose();
+            }
         }
     }
 }

@@ -101,7 +101,7 @@ namespace GarlaLia
                     {
                         GloabalDataManager.versionInfo = new VersionInfo(GloabalDataManager.version_net_url);
                         TTUIPage.ShowPage<UpVersionTipPage>();
-                        // Versions are compared as integers with their dots removed, so "1.2.3"
+                        // The version is stored as an integer with its dots removed, so "1.2.3"
                         // becomes 123.
                         string version_net_new = GloabalDataManager.versionInfo.version.Replace(".", string.Empty);// 更新后 进行修改版本
                         int net_value = int.Parse(version_net_new);
@@ -121,7 +121,7 @@ namespace GarlaLia
             int net_version = MainProgramController.Instance.ReturnNetVersionIndex();
             Debug.LogFormat("GloabalDataManager.versionInfo.androidUrl {0}", GloabalDataManager.versionInfo != null ? GloabalDataManager.versionInfo.androidUrl : null);
             Debug.LogFormat("int index {0} current index {1}", net_version, Acturl_version);
-            if (net_version <= Acturl_version)
+            if (new System.Version(GloabalDataManager.versionInfo.version) <= new System.Version(Application.version))
             {
                 return true;
             }
