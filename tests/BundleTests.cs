@@ -98,6 +98,7 @@ public class BundleTests
         Directory.CreateDirectory(App.Persistent);
         File.WriteAllText(Path.Combine(App.Persistent, "data.xml"), "<objects><dataSetName name=\"set_a\" type=\"1\"/><dataSetName name=\"" + setB + "\" type=\"0\"/></objects>");
         Engine.LoadScene("MainApp");
+        Assert.True(App.Run(() => File.Exists(Path.Combine(App.Persistent, "VersionMD5_android.xml"))));
         Engine.Frames(10);
 
         var a = GameObject.Find("a_target");
