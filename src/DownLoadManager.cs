@@ -23,7 +23,6 @@ public class DownLoadManager : MonoBehaviour
     private string net_url = PathHelper.AppHttpSelfResPath();
     private string baseHotFixUrl = PathHelper.AppHotFixedPath();
     private ModelDataLoader modelDataLoader;
-    private static Action jx;
     private bool dataSetDownloadFailed;
 	void Start () 
 	{

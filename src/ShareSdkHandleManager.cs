@@ -40,7 +40,6 @@ public class ShareSdkHandleManager : MonoBehaviour {
             ShareREC.StartRecorder();
         }
     }
-    private static ShareREC.OnRecorderStarted rq;
     private static void onStarted()
     {
         Debug.Log("============== onStarted ");
@@ -57,7 +56,6 @@ public class ShareSdkHandleManager : MonoBehaviour {
         ShareREC.StopRecorder();
     }
 
-    private static ShareREC.OnRecorderStopped rr;
     private static void onStopped()
     {
         // Text, custom attributes, handlers and the custom platform are all set before ShowShare,
@@ -81,14 +79,12 @@ public class ShareSdkHandleManager : MonoBehaviour {
         }
     }
 
-    private static ShareREC.OnReturnFromShare rt;
     private static void OnReturned()
     {
         Debug.Log("============== I am BACK!!!!");
     }
 
 
-    private static ShareREC.OnPlatformSelected ru;
     /// <summary>
     /// Called with the chosen menu name and the recorded MP4 when a platform is picked on the share
     /// screen.

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -11,7 +10,6 @@ public class SliderControl : MonoBehaviour
     private int bodyLength = 0;
     public Toggle[] mToggles;//8个Toggle
     private int currentIndex = 0;//当前Toggle
-    private static Dictionary<string,int> ff;
     private float duration = 1;
     bool isOpen = true;//UI
 

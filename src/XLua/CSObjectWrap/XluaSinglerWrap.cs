@@ -5,19 +5,6 @@ namespace XLua.CSObjectWrap
 {
     public class XluaSinglerWrap
     {
-        
-        private static LuaDLL.lua_CSFunction cachedFunction1;
-        private static LuaDLL.lua_CSFunction cachedFunction2;
-        private static LuaDLL.lua_CSFunction cachedFunction3;
-        private static LuaDLL.lua_CSFunction cachedFunction4;
-        private static LuaDLL.lua_CSFunction cachedFunction5;
-        private static LuaDLL.lua_CSFunction cachedFunction6;
-        private static LuaDLL.lua_CSFunction cachedFunction7;
-        private static LuaDLL.lua_CSFunction cachedFunction8;
-        private static LuaDLL.lua_CSFunction cachedFunction9;
-        private static LuaDLL.lua_CSFunction cachedFunction10;
-        private static LuaDLL.lua_CSFunction cachedFunction11;
-
         public XluaSinglerWrap()
         {
         }
