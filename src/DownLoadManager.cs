@@ -333,7 +333,7 @@ public class DownLoadManager : MonoBehaviour
         string locPath = "file://" + Application.persistentDataPath + "/" + jsonFileinfo.dirName + "/" + jsonFileinfo.name + ".unity3d";
         string chectLocPath = Application.persistentDataPath + "/" + jsonFileinfo.dirName + "/" + jsonFileinfo.name + ".unity3d";
         string url = baseHotFixUrl + jsonFileinfo.dirName + "/" + jsonFileinfo.name + "_unity3d" + GloabalDataManager.platform_info
-            + "?v=" + DateTime.Now.ToString("yyyymmddhhmmss"); ;
+            + "?v=" + DateTime.Now.ToString("yyyymmddhhmmss");
         Debug.LogFormat("locPath {0}", chectLocPath);
 
         bool isLoadLoc = !jsonFileinfo.canUpdate && ToolSingleManager.ChectFileExist(chectLocPath);
@@ -498,7 +498,7 @@ public class DownLoadManager : MonoBehaviour
         }
 
         string dat_url = baseHotFixUrl + jsonFileinfo.dirName + "/" + jsonFileinfo.name +"?"+
-            DateTime.Now.ToString("yyyymmddhhmmss"); ;
+            DateTime.Now.ToString("yyyymmddhhmmss");
         string xm_url = baseHotFixUrl  + jsonFileinfo.dirName + "/" + jsonFileinfo.dirName + ".xml?" +
             DateTime.Now.ToString("yyyymmddhhmmss");
         WWW www_dat = new WWW(dat_url);

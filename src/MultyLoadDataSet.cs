@@ -30,7 +30,7 @@ public class MultyLoadDataSet
         else
         {
             tracker.DestroyDataSet(set, false);
-            Debug.LogErrorFormat("Path : {0}  dataSet Name {1}  is Null", new object[] { Application.streamingAssetsPath, dataSetName });
+            Debug.LogErrorFormat("Path : {0}  dataSet Name {1}  is Null", Application.streamingAssetsPath, dataSetName);
         }
     }
 
@@ -56,12 +56,12 @@ public class MultyLoadDataSet
             else
             {
                 tracker.DestroyDataSet(set, false);
-                Debug.LogErrorFormat("Path : {0}  dataSet Name {1}  is Null", new object[] { Application.streamingAssetsPath, data_set_path });
+                Debug.LogErrorFormat("Path : {0}  dataSet Name {1}  is Null", Application.streamingAssetsPath, data_set_path);
             }
         }
         else
         {
-            Debug.LogFormat("dat file is not exit {0}", new object[] { data_set_path });
+            Debug.LogFormat("dat file is not exit {0}", data_set_path);
         }
     }
 

@@ -33,7 +33,7 @@ public class TrackImageListenner : MonoBehaviour
                 break;
             }
         }
-        Debug.LogFormat("************** track img name {0}", new object[] { base.gameObject.name });
+        Debug.LogFormat("************** track img name {0}", base.gameObject.name);
         this.subjecter.RegistListener(this);
     }
 

@@ -101,7 +101,7 @@ public class ZxingQRManager : MonoBehaviour
     //专门用来测试的lua文件下载
     public void ForTestLua()
     {
-        GetExtractionUrlInfo("http://www.baidu.com?id=lululuE_id"); ;
+        GetExtractionUrlInfo("http://www.baidu.com?id=lululuE_id");
         QCARoutput = null;
         isDecoded = true;
         GloabalDataManager.IsDecodsuccesse = true;
@@ -119,7 +119,7 @@ public class ZxingQRManager : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.P))
         {
             // Pressing P fakes a decoded code and runs the same steps as a real decode.
-            GetExtractionUrlInfo("http://www.baidu.com?id=cubedevE_id"); ;
+            GetExtractionUrlInfo("http://www.baidu.com?id=cubedevE_id");
             QCARoutput = null;
             isDecoded = true;
             GloabalDataManager.IsDecodsuccesse = true;

@@ -420,8 +420,8 @@ public class sport : MonoBehaviour
         numList.Clear();
         List<int> nums = coculateNum(count);
 
-        if(nums.ToArray().Length > 0){
-        for (int i = 0; i < nums.ToArray().Length; i++) {
+        if(nums.Count > 0){
+        for (int i = 0; i < nums.Count; i++) {
             
             RectTransform num = new GameObject("ting").AddComponent<RectTransform>();
             

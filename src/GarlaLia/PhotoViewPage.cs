@@ -47,12 +47,12 @@ namespace GarlaLia
             imagebytes = null;
             if (GloabalDataManager._arUIType == ARUIType.VuforiaUI)
             {
-                Debug.LogFormat($"vuforia img");
+                Debug.LogFormat("vuforia img");
                 GetVuforiaCapture();
             }
             else
             {
-                Debug.LogFormat($"kudan img");
+                Debug.LogFormat("kudan img");
                 GetKudanCapture();
             }
         }

@@ -39,7 +39,7 @@ namespace Vuforia
             {
                 collider.enabled = true;
             }
-            Debug.LogFormat("this name {0} gameobejct is found", new object[] { base.gameObject.name });
+            Debug.LogFormat("this name {0} gameobejct is found", base.gameObject.name);
         }
 
         private void OnTrackingLost()
@@ -54,7 +54,7 @@ namespace Vuforia
             {
                 collider.enabled = false;
             }
-            Debug.LogFormat("this name {0} gameobejct is lose", new object[] { base.gameObject.name });
+            Debug.LogFormat("this name {0} gameobejct is lose", base.gameObject.name);
         }
     }
 }

@@ -1,6 +1,5 @@
 namespace Vuforia
 {
-    using System;
     using TinyTeam.UI;
     using UnityEngine;
 
@@ -106,10 +105,10 @@ namespace Vuforia
             isCanRecongnizeTshritImg = false;
             // On success the flag is set false again, so this handler does not request a bundle
             // again.
-            down.SuccessDownloadCallback += new Action(() =>
+            down.SuccessDownloadCallback += () =>
                 {
                     isCanRecongnizeTshritImg = false;
-                });
+                };
             MainProgramController.Instance.StopScanning();
             DownLoadManager.Instance.DownLoadAssetBundleV2(down);
         }
@@ -142,7 +141,7 @@ namespace Vuforia
                 // name, so one shirt's model is not shown for another shirt.
                 GloabalDataManager.instance_Tshrit_GO.SetActive(true);
             }
-            Debug.LogFormat("uuu  {0}", new object[] { base.gameObject.name });
+            Debug.LogFormat("uuu  {0}", base.gameObject.name);
             TTUIPage.ClosePage<GarlaLia.ScanLineTipPage>();
             // This is set by any shirt target's found event and is not cleared by this class.
             isCatchTshrit = true;

@@ -67,7 +67,7 @@ namespace Vuforia
             {
                 VuforiaController.Instance.DownLoadingSetCameraPos();
             }
-            Debug.LogFormat("this name {0} gameobejct is lose", new object[] { base.gameObject.name });
+            Debug.LogFormat("this name {0} gameobejct is lose", base.gameObject.name);
         }
 
         public void OnTrackableStateChanged(TrackableBehaviour.Status previousStatus, TrackableBehaviour.Status newStatus)
@@ -128,7 +128,7 @@ namespace Vuforia
                 component.MoveModleToStartPos();
             }
             VuforiaController.Instance.ReFoundImgTarget();
-            Debug.LogFormat("this name {0} gameobejct is found", new object[] { base.gameObject.name });
+            Debug.LogFormat("this name {0} gameobejct is found", base.gameObject.name);
         }
 
         /// <summary>

@@ -17,22 +17,22 @@ namespace XLua.CSObjectWrap
             Utils.BeginObjectRegister(type, L, objectTranslator, 0, 5, 2, 2, -1);
             // At this point -3 is the method table, -2 the getter table and -1 the setter table,
             // so each RegisterFunc targets one of them by index.
-            Utils.RegisterFunc(L, -3, "AddTargetObj", (LuaDLL.lua_CSFunction)_m_AddTargetObj);
-            Utils.RegisterFunc(L, -3, "ReMoveTargetObj", (LuaDLL.lua_CSFunction)_m_ReMoveTargetObj);
-            Utils.RegisterFunc(L, -3, "RestLua", (LuaDLL.lua_CSFunction)_m_RestLua);
-            Utils.RegisterFunc(L, -3, "loadLuaFileLogicl", (LuaDLL.lua_CSFunction)_m_loadLuaFileLogicl);
-            Utils.RegisterFunc(L, -3, "AddResoundList", (LuaDLL.lua_CSFunction)_m_AddResoundList);
+            Utils.RegisterFunc(L, -3, "AddTargetObj", _m_AddTargetObj);
+            Utils.RegisterFunc(L, -3, "ReMoveTargetObj", _m_ReMoveTargetObj);
+            Utils.RegisterFunc(L, -3, "RestLua", _m_RestLua);
+            Utils.RegisterFunc(L, -3, "loadLuaFileLogicl", _m_loadLuaFileLogicl);
+            Utils.RegisterFunc(L, -3, "AddResoundList", _m_AddResoundList);
             // A name may appear in both the getter and the setter table, so _MainDirName and
             // _inluaJection can be read and assigned from Lua.
-            Utils.RegisterFunc(L, -2, "_MainDirName", (LuaDLL.lua_CSFunction)_g_get__MainDirName);
-            Utils.RegisterFunc(L, -2, "_inluaJection", (LuaDLL.lua_CSFunction)_g_get__inluaJection);
-            Utils.RegisterFunc(L, -1, "_MainDirName", (LuaDLL.lua_CSFunction)_s_set__MainDirName);
-            Utils.RegisterFunc(L, -1, "_inluaJection", (LuaDLL.lua_CSFunction)_s_set__inluaJection);
+            Utils.RegisterFunc(L, -2, "_MainDirName", _g_get__MainDirName);
+            Utils.RegisterFunc(L, -2, "_inluaJection", _g_get__inluaJection);
+            Utils.RegisterFunc(L, -1, "_MainDirName", _s_set__MainDirName);
+            Utils.RegisterFunc(L, -1, "_inluaJection", _s_set__inluaJection);
             Utils.EndObjectRegister(type, L, objectTranslator, null, null, null, null, null);
             // The arguments are 1 class field, 1 static getter and 0 static setters, matching the
             // single Instance registration.
-            Utils.BeginClassRegister(type, L, (LuaDLL.lua_CSFunction)__CreateInstance, 1, 1, 0);
-            Utils.RegisterFunc(L, -2, "Instance", (LuaDLL.lua_CSFunction)_g_get_Instance);
+            Utils.BeginClassRegister(type, L, __CreateInstance, 1, 1, 0);
+            Utils.RegisterFunc(L, -2, "Instance", _g_get_Instance);
             Utils.EndClassRegister(type, L, objectTranslator);
         }
         
