@@ -11,7 +11,7 @@ public class QrCodeRegister : MonoBehaviour
 
     void Start()
     {
-        base.StartCoroutine(this.DelayRegist());
+        StartCoroutine(this.DelayRegist());
     }
 
     void Update()

@@ -8,7 +8,7 @@ public class TrackImageListenner : MonoBehaviour
 
     void Start()
     {
-        base.StartCoroutine(this.DelayRegist());
+        StartCoroutine(this.DelayRegist());
     }
 
     void Update()
@@ -33,7 +33,7 @@ public class TrackImageListenner : MonoBehaviour
                 break;
             }
         }
-        Debug.LogFormat("************** track img name {0}", base.gameObject.name);
+        Debug.LogFormat("************** track img name {0}", gameObject.name);
         this.subjecter.RegistListener(this);
     }
 
@@ -42,19 +42,19 @@ public class TrackImageListenner : MonoBehaviour
     /// </summary>
     public void CancelTrackImageFunc()
     {
-        base.gameObject.GetComponent<ImageTargetBehaviour>().enabled = false;
-        if (base.gameObject.activeSelf)
+        gameObject.GetComponent<ImageTargetBehaviour>().enabled = false;
+        if (gameObject.activeSelf)
         {
-            base.gameObject.SetActive(false);
+            gameObject.SetActive(false);
         }
     }
 
     public void ReTrackImageFunc()
     {
-        base.gameObject.GetComponent<ImageTargetBehaviour>().enabled = true;
-        if (!base.gameObject.activeSelf)
+        gameObject.GetComponent<ImageTargetBehaviour>().enabled = true;
+        if (!gameObject.activeSelf)
         {
-            base.gameObject.SetActive(true);
+            gameObject.SetActive(true);
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Vuforia
 
         private void Start()
         {
-            this.mTrackableBehaviour = base.GetComponent<TrackableBehaviour>();
+            this.mTrackableBehaviour = GetComponent<TrackableBehaviour>();
             if (this.mTrackableBehaviour)
             {
                 this.mTrackableBehaviour.RegisterTrackableEventHandler(this);
@@ -17,7 +17,7 @@ namespace Vuforia
 
         public void OnTrackableStateChanged(TrackableBehaviour.Status previousStatus, TrackableBehaviour.Status newStatus)
         {
-            if ((((newStatus == TrackableBehaviour.Status.DETECTED) || (newStatus == TrackableBehaviour.Status.TRACKED)) || (newStatus == TrackableBehaviour.Status.EXTENDED_TRACKED)) )
+            if (newStatus == TrackableBehaviour.Status.DETECTED || newStatus == TrackableBehaviour.Status.TRACKED || newStatus == TrackableBehaviour.Status.EXTENDED_TRACKED)
             {
                 this.OnTrackingFound();
             }
@@ -29,8 +29,8 @@ namespace Vuforia
 
         private void OnTrackingFound()
         {
-            Renderer[] renderers = base.GetComponentsInChildren<Renderer>(true);
-            Collider[] colliders = base.GetComponentsInChildren<Collider>(true);
+            Renderer[] renderers = GetComponentsInChildren<Renderer>(true);
+            Collider[] colliders = GetComponentsInChildren<Collider>(true);
             foreach (Renderer renderer in renderers)
             {
                 renderer.enabled = true;
@@ -39,13 +39,13 @@ namespace Vuforia
             {
                 collider.enabled = true;
             }
-            Debug.LogFormat("this name {0} gameobejct is found", base.gameObject.name);
+            Debug.LogFormat("this name {0} gameobejct is found", gameObject.name);
         }
 
         private void OnTrackingLost()
         {
-            Renderer[] renderers = base.GetComponentsInChildren<Renderer>(true);
-            Collider[] colliders = base.GetComponentsInChildren<Collider>(true);
+            Renderer[] renderers = GetComponentsInChildren<Renderer>(true);
+            Collider[] colliders = GetComponentsInChildren<Collider>(true);
             foreach (Renderer renderer in renderers)
             {
                 renderer.enabled = false;
@@ -54,7 +54,7 @@ namespace Vuforia
             {
                 collider.enabled = false;
             }
-            Debug.LogFormat("this name {0} gameobejct is lose", base.gameObject.name);
+            Debug.LogFormat("this name {0} gameobejct is lose", gameObject.name);
         }
     }
 }

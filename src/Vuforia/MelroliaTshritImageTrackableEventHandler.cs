@@ -116,8 +116,8 @@ namespace Vuforia
         private void OnTrackingFound()
         {
             // Passing true also toggles renderers and colliders on inactive children.
-            Renderer[] renderers = base.GetComponentsInChildren<Renderer>(true);
-            Collider[] colliders = base.GetComponentsInChildren<Collider>(true);
+            Renderer[] renderers = GetComponentsInChildren<Renderer>(true);
+            Collider[] colliders = GetComponentsInChildren<Collider>(true);
             foreach (Renderer renderer in renderers)
             {
                 renderer.enabled = true;
@@ -135,13 +135,13 @@ namespace Vuforia
                     this.DownloadingTshritBundle();
                 }
             }
-            else if (!GloabalDataManager.instance_Tshrit_GO.activeSelf && GloabalDataManager.instance_Tshrit_GO.name == base.gameObject.name)
+            else if (!GloabalDataManager.instance_Tshrit_GO.activeSelf && GloabalDataManager.instance_Tshrit_GO.name == gameObject.name)
             {
                 // The loaded model is re-shown only when its name equals this target's GameObject
                 // name, so one shirt's model is not shown for another shirt.
                 GloabalDataManager.instance_Tshrit_GO.SetActive(true);
             }
-            Debug.LogFormat("uuu  {0}", base.gameObject.name);
+            Debug.LogFormat("uuu  {0}", gameObject.name);
             TTUIPage.ClosePage<GarlaLia.ScanLineTipPage>();
             // This is set by any shirt target's found event and is not cleared by this class.
             isCatchTshrit = true;
@@ -149,8 +149,8 @@ namespace Vuforia
 
         private void OnTrackingLost()
         {
-            Renderer[] renderers = base.GetComponentsInChildren<Renderer>(true);
-            Collider[] colliders = base.GetComponentsInChildren<Collider>(true);
+            Renderer[] renderers = GetComponentsInChildren<Renderer>(true);
+            Collider[] colliders = GetComponentsInChildren<Collider>(true);
             foreach (Renderer renderer in renderers)
             {
                 renderer.enabled = false;
@@ -165,7 +165,7 @@ namespace Vuforia
         {
             // DETECTED, TRACKED and EXTENDED_TRACKED count as found. Every other status, NOT_FOUND
             // included, hides the content.
-            if ((((newStatus == TrackableBehaviour.Status.DETECTED) || (newStatus == TrackableBehaviour.Status.TRACKED)) || (newStatus == TrackableBehaviour.Status.EXTENDED_TRACKED)) )
+            if (newStatus == TrackableBehaviour.Status.DETECTED || newStatus == TrackableBehaviour.Status.TRACKED || newStatus == TrackableBehaviour.Status.EXTENDED_TRACKED)
             {
                 this.OnTrackingFound();
             }
@@ -177,7 +177,7 @@ namespace Vuforia
 
         private void Start()
         {
-            this.mTrackableBehaviour = base.GetComponent<TrackableBehaviour>();
+            this.mTrackableBehaviour = GetComponent<TrackableBehaviour>();
             // Without a TrackableBehaviour on the same object the handler is never registered and
             // gets no tracking events.
             if (this.mTrackableBehaviour)

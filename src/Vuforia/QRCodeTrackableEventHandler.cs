@@ -14,7 +14,7 @@ namespace Vuforia
 
         private void Start()
         {
-            this.mTrackableBehaviour = base.GetComponent<TrackableBehaviour>();
+            this.mTrackableBehaviour = GetComponent<TrackableBehaviour>();
             if (this.mTrackableBehaviour)
             {
                 this.mTrackableBehaviour.RegisterTrackableEventHandler(this);
@@ -23,8 +23,8 @@ namespace Vuforia
 
         public void OnTrackingLost()
         {
-            Renderer[] componentsInChildren = base.GetComponentsInChildren<Renderer>(true);
-            Collider[] colliders = base.GetComponentsInChildren<Collider>(true);
+            Renderer[] componentsInChildren = GetComponentsInChildren<Renderer>(true);
+            Collider[] colliders = GetComponentsInChildren<Collider>(true);
             foreach (Renderer rendererComponent in componentsInChildren)
             {
                 rendererComponent.enabled = false;
@@ -55,11 +55,11 @@ namespace Vuforia
                 }
                 // Unity cannot start a coroutine on an inactive GameObject, so the wait is skipped
                 // then.
-                if (base.gameObject.activeSelf)
+                if (gameObject.activeSelf)
                 {
                     // It is started by name so that OnDisable and OnDestroy can stop it by the
                     // same name.
-                    base.StartCoroutine("TimeCalculatelose");
+                    StartCoroutine("TimeCalculatelose");
                 }
             }
             isCatchQRImag = false;
@@ -67,12 +67,12 @@ namespace Vuforia
             {
                 VuforiaController.Instance.DownLoadingSetCameraPos();
             }
-            Debug.LogFormat("this name {0} gameobejct is lose", base.gameObject.name);
+            Debug.LogFormat("this name {0} gameobejct is lose", gameObject.name);
         }
 
         public void OnTrackableStateChanged(TrackableBehaviour.Status previousStatus, TrackableBehaviour.Status newStatus)
         {
-            if ((((newStatus == TrackableBehaviour.Status.DETECTED) || (newStatus == TrackableBehaviour.Status.TRACKED)) || (newStatus == TrackableBehaviour.Status.EXTENDED_TRACKED)) )
+            if (newStatus == TrackableBehaviour.Status.DETECTED || newStatus == TrackableBehaviour.Status.TRACKED || newStatus == TrackableBehaviour.Status.EXTENDED_TRACKED)
             {
                 this.OnTrackingFound();
             }
@@ -84,18 +84,18 @@ namespace Vuforia
 
         private void OnDestroy()
         {
-            base.StopCoroutine("TimeCalculatelose");
+            StopCoroutine("TimeCalculatelose");
         }
 
         private void OnDisable()
         {
-            base.StopCoroutine("TimeCalculatelose");
+            StopCoroutine("TimeCalculatelose");
         }
 
         public void OnTrackingFound()
         {
-            Renderer[] renderers = base.GetComponentsInChildren<Renderer>(true);
-            Collider[] colliders = base.GetComponentsInChildren<Collider>(true);
+            Renderer[] renderers = GetComponentsInChildren<Renderer>(true);
+            Collider[] colliders = GetComponentsInChildren<Collider>(true);
             foreach (Renderer renderer in renderers)
             {
                 renderer.enabled = true;
@@ -128,7 +128,7 @@ namespace Vuforia
                 component.MoveModleToStartPos();
             }
             VuforiaController.Instance.ReFoundImgTarget();
-            Debug.LogFormat("this name {0} gameobejct is found", base.gameObject.name);
+            Debug.LogFormat("this name {0} gameobejct is found", gameObject.name);
         }
 
         /// <summary>
