@@ -52,8 +52,7 @@ public class ARMatInfor : MonoBehaviour
         {
             get
             {
-                Color alpha_color = new Color(_alphaColor.r * alpha_intensity, _alphaColor.g * alpha_intensity, _alphaColor.b * alpha_intensity, alpha_intensity);
-                return alpha_color;
+                return new Color(_alphaColor.r * alpha_intensity, _alphaColor.g * alpha_intensity, _alphaColor.b * alpha_intensity, alpha_intensity);
             }
             set
             {
@@ -64,8 +63,7 @@ public class ARMatInfor : MonoBehaviour
         {
             get
             {
-                Color alpha_color = new Color(_albedoColor.r * albedo_intensity, _albedoColor.g * albedo_intensity, _albedoColor.b * albedo_intensity, 1f);
-                return alpha_color;
+                return new Color(_albedoColor.r * albedo_intensity, _albedoColor.g * albedo_intensity, _albedoColor.b * albedo_intensity, 1f);
             }
             set
             {
@@ -76,8 +74,7 @@ public class ARMatInfor : MonoBehaviour
         {
             get
             {
-                Color alpha_color = new Color(_refColor.r * reflect_intensity, _refColor.g * reflect_intensity, _refColor.b * reflect_intensity, 1f);
-                return alpha_color;
+                return new Color(_refColor.r * reflect_intensity, _refColor.g * reflect_intensity, _refColor.b * reflect_intensity, 1f);
             }
             set
             {
@@ -332,7 +329,6 @@ public class ARMatInfor : MonoBehaviour
         string net_url;
         if ( GloabalDataManager.dealOrginalUrl.Contains("/") &&  GloabalDataManager.dealOrginalUrl.Contains("p"))
         {
-            string file_name = GloabalDataManager.dealOrginalUrl.Substring(GloabalDataManager.dealOrginalUrl.IndexOf("/") + 1);
             net_url = base_url + "/" + texPath;
         }
         else if (GloabalDataManager.dealOrginalUrl.Contains("p"))
@@ -413,7 +409,6 @@ public class ARMatInfor : MonoBehaviour
         string net_url;
         if (GloabalDataManager.dealOrginalUrl.Contains("/") && GloabalDataManager.dealOrginalUrl.Contains("p"))
         {
-            string file_name = GloabalDataManager.dealOrginalUrl.Substring(GloabalDataManager.dealOrginalUrl.IndexOf("/") + 1);
             net_url = base_url + "/" + TexName;
         }
         else

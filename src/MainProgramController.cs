@@ -37,12 +37,9 @@ public class MainProgramController : MonoBehaviour {
 
     private void InitApp()
     {
-        string str = string.Empty;
-
         GloabalDataManager.platform_info = "_android";
-        str = "我的maya 在ANDROID平台";
 
-        Debug.LogFormat(str);
+        Debug.LogFormat("我的maya 在ANDROID平台");
 
         InitSkyManager();
 

@@ -438,8 +438,7 @@ public class ModelDataLoader : MonoBehaviour
 
             GloabalDataManager._FourDwebData = fourDwebData;
 
-            string url = String.Empty;
-            url = "http://viewer.example/model/viewModel?modelUUId=" + fourDwebData.modeluuId + "&type=4";
+            string url = "http://viewer.example/model/viewModel?modelUUId=" + fourDwebData.modeluuId + "&type=4";
 
             WWW read_url = new WWW(url);
             yield return read_url;
@@ -800,19 +799,14 @@ public static class PathHelper
     {
         if (str.Contains("/") && str.Contains("p"))
         {
-            string head_str = str;
+            string orderId = str.Substring(0, str.IndexOf("/"));
+            string projid = str.Substring(str.IndexOf("/") + 1);
 
-            string orderld = head_str.Substring(0, head_str.IndexOf("/"));
-            string projid = head_str.Substring(head_str.IndexOf("/") + 1);
-
-            string NewtPath = "http://models.example/" + orderld + "/head/" + projid;
-
-            return NewtPath;
+            return "http://models.example/" + orderId + "/head/" + projid;
          }
         else
         {
-            string newNewtPath = "http://models.example/head/" + str;
-            return newNewtPath;
+            return "http://models.example/head/" + str;
         }
     }
 

@@ -68,31 +68,27 @@ public class MultyLoadDataSet
     private void AttachContentToTrackables(DataSet dataSet)
     {
         IEnumerable<TrackableBehaviour> trackableBehaviours = TrackerManager.Instance.GetStateManager().GetTrackableBehaviours();
-        using (IEnumerator<TrackableBehaviour> enumerator = trackableBehaviours.GetEnumerator())
+        foreach (TrackableBehaviour current in trackableBehaviours)
         {
-            while (enumerator.MoveNext())
+            if (dataSet.Contains(current.Trackable))
             {
-                TrackableBehaviour current = enumerator.Current;
-                if (dataSet.Contains(current.Trackable))
+                GameObject dug = current.gameObject;
+                // Renaming to the trackable name makes the GameObject name equal the target
+                // name, which name-based matching relies on.
+                dug.name = current.TrackableName;
+                // Each component is added only when missing, so loading a set again does not
+                // duplicate handlers.
+                if (dug.GetComponent<MelroliaImageTrackableEventHandler>() == null)
                 {
-                    GameObject dug = current.gameObject;
-                    // Renaming to the trackable name makes the GameObject name equal the target
-                    // name, which name-based matching relies on.
-                    dug.name = current.TrackableName;
-                    // Each component is added only when missing, so loading a set again does not
-                    // duplicate handlers.
-                    if (dug.GetComponent<MelroliaImageTrackableEventHandler>() == null)
-                    {
-                        dug.AddComponent<MelroliaImageTrackableEventHandler>();
-                    }
-                    if (dug.GetComponent<TurnOffBehaviour>() == null)
-                    {
-                        dug.AddComponent<TurnOffBehaviour>();
-                    }
-                    if (dug.GetComponent<TrackImageListenner>() == null)
-                    {
-                        dug.AddComponent<TrackImageListenner>();
-                    }
+                    dug.AddComponent<MelroliaImageTrackableEventHandler>();
+                }
+                if (dug.GetComponent<TurnOffBehaviour>() == null)
+                {
+                    dug.AddComponent<TurnOffBehaviour>();
+                }
+                if (dug.GetComponent<TrackImageListenner>() == null)
+                {
+                    dug.AddComponent<TrackImageListenner>();
                 }
             }
         }

@@ -230,7 +230,7 @@ public class SlamController : MonoBehaviour {
     /// </summary>
     private void InstanceObj()
     {
-        var slamObj = Instantiate(Resources.Load("melrolia/4DwebSlam")) as GameObject;
+        Instantiate(Resources.Load("melrolia/4DwebSlam"));
     }
     /// <summary>
     /// 每次有改變地板開關以及縮放地板大小才會調用，修改光影陰影相機設定

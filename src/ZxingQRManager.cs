@@ -400,15 +400,13 @@ public class ZxingQRManager : MonoBehaviour
             // checks, which would also match them.
             if (result[0].Contains("0000000a"))
             {
-                string temp = "a";
-                currDownloadInfo.SetDownloadInfo(temp, MelroliaEmnu.AppLoadingBundleType.FitOrdinary_TrackImage_Bundle, MelroliaEmnu.AppRecongnizeType.ReadingQRCode);
+                currDownloadInfo.SetDownloadInfo("a", MelroliaEmnu.AppLoadingBundleType.FitOrdinary_TrackImage_Bundle, MelroliaEmnu.AppRecongnizeType.ReadingQRCode);
                 GloabalDataManager.baseDownloadingInfo = currDownloadInfo;
                 return true;
             }
             else if (result[0].Contains("0000000h"))
             {
-                string temp = "h";
-                currDownloadInfo.SetDownloadInfo(temp, MelroliaEmnu.AppLoadingBundleType.FitOrdinary_TrackImage_Bundle, MelroliaEmnu.AppRecongnizeType.ReadingQRCode);
+                currDownloadInfo.SetDownloadInfo("h", MelroliaEmnu.AppLoadingBundleType.FitOrdinary_TrackImage_Bundle, MelroliaEmnu.AppRecongnizeType.ReadingQRCode);
                 GloabalDataManager.baseDownloadingInfo = currDownloadInfo;
                 return true;
             }
@@ -454,10 +452,7 @@ public class ZxingQRManager : MonoBehaviour
             //截取表情字段,
             string lua = ToolSingleManager.SplitStrValue("id=", "E_id", OriginalUrl);
             GloabalDataManager._urlLuaInfo = null;
-
-            UrlLuaInfo currLua = new UrlLuaInfo(lua);
-
-            GloabalDataManager._urlLuaInfo = currLua;
+            GloabalDataManager._urlLuaInfo = new UrlLuaInfo(lua);
             return false;
         }
     }

@@ -242,7 +242,7 @@ namespace GarlaLia
                 Debug.LogFormat("数据到底了");
                 return 0;
             }
-            JsonData CountData = jsData["count"] as JsonData; 
+            JsonData CountData = jsData["count"];
             int Count = int.Parse(CountData.ToString());
             if(GloabalDataManager.dagwWebCount.ContainsKey(_modelDataType.ToString()))
             {
@@ -253,7 +253,7 @@ namespace GarlaLia
                GloabalDataManager.dagwWebCount.Add(_modelDataType.ToString(),Count);
             }
             
-            PlayerPrefs.SetInt(_modelDataType.ToString(),int.Parse(CountData.ToString()));
+            PlayerPrefs.SetInt(_modelDataType.ToString(),Count);
             return 1;
         }
 
@@ -351,20 +351,20 @@ namespace GarlaLia
             }
             JsonReader reader = new JsonReader(url_web_json_value);
             JsonData jsData = JsonMapper.ToObject(reader);
-            JsonData CountData = jsData["count"] as JsonData; 
+            JsonData CountData = jsData["count"];
             int Count = int.Parse(CountData.ToString());
             if(PlayerPrefs.HasKey(_modelDataType.ToString()))
             {
                 int before_count = PlayerPrefs.GetInt(_modelDataType.ToString());
                 if( Count > before_count && Count % 12 == 0)
                 {
-                    PlayerPrefs.SetInt(_modelDataType.ToString(),int.Parse(Count.ToString()));
+                    PlayerPrefs.SetInt(_modelDataType.ToString(),Count);
                     return true;
                 }
             }
             else
             {
-                PlayerPrefs.SetInt(_modelDataType.ToString(),int.Parse(Count.ToString()));
+                PlayerPrefs.SetInt(_modelDataType.ToString(),Count);
                 return false;
             }
             return false;
@@ -419,11 +419,10 @@ namespace GarlaLia
         {
             int count = GloabalDataManager.dagwWebCount[GloabalDataManager.valroviaModelType.ToString()];
             int curWebIndex = ToolSingleManager.CalculateCurWebIndex(count) ;
-            int cur_remainder_num = ToolSingleManager.CalculateCurWebRemaiNum(count);
 
             if (curWebIndex > 0)
             {
-                return  curWebIndex -= 1;
+                return  curWebIndex - 1;
             }
             else
             {

@@ -121,9 +121,7 @@ namespace GarlaLia
             imagebytes=result.EncodeToJPG();
 			result.Compress(false);
          
-            Texture2D tmp_texture =new Texture2D((int)(screenWidth * 0.6f),(int)(screenHeight * 0.6f));
-            tmp_texture = result;
-            imageShow.texture = tmp_texture;
+            imageShow.texture = result;
             tip_obj.transform.localScale=Vector3.zero;
             Tween anim_show=tip_obj.transform.DOScale(new Vector3(1,1,1),0.45f);
             anim_show.SetEase(Ease.OutCubic);
@@ -179,12 +177,10 @@ namespace GarlaLia
             string date = System.DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss");
             string name = "MelroliaCode_" + date + ".jpg";
             Debug.LogFormat("save date {0}", date);
-            string fileSavePath = string.Empty;
 
             // Climbs four folders above persistentDataPath to reach DCIM/MELNOVEX. CreateDirectory
             // makes any missing folders and does nothing when they exist.
-            string msg = "/../../../../DCIM/MELNOVEX/" + name;
-            fileSavePath = Application.persistentDataPath + msg;
+            string fileSavePath = Application.persistentDataPath + "/../../../../DCIM/MELNOVEX/" + name;
             string dirName = Path.GetDirectoryName(fileSavePath);
             Directory.CreateDirectory(dirName);
             // Bytes are set only by the Vuforia path. Otherwise the image comes from AppUIManager.

@@ -19,7 +19,6 @@ namespace Vuforia
         /// </summary>
         private void DownloadingTshritBundle()
         {
-            TShritTypeName tshrit_Type = this.tshrit_Type;
             switch (tshrit_Type)
             {
                 case TShritTypeName.Drum_Black_T:
@@ -94,11 +93,9 @@ namespace Vuforia
 
         private void Downing(string bundleName)
         {
-            string stirng_Bundle_name = bundleName;
             // Every bundle name gets a "_2017" suffix, e.g. "fairy_t" is requested as
             // "fairy_t_2017".
-            stirng_Bundle_name = bundleName + "_2017";
-            BaseDownLoad down = new BaseDownLoad(stirng_Bundle_name, MelroliaEmnu.AppLoadingBundleType.Tshrit_TrackImage_Bundle, MelroliaEmnu.AppRecongnizeType.ReadingImageTarget);
+            BaseDownLoad down = new BaseDownLoad(bundleName + "_2017", MelroliaEmnu.AppLoadingBundleType.Tshrit_TrackImage_Bundle, MelroliaEmnu.AppRecongnizeType.ReadingImageTarget);
           
             // Clearing the flag as the download starts stops repeated found events from starting a
             // second one; a shirt with no bundle leaves it set for the next shirt.
