@@ -47,8 +47,8 @@ public class DownLoadManager : MonoBehaviour
         string fileName = "VersionMD5_android.xml";
         string xmlUrl = net_url + fileName;
         string locPath = Application.persistentDataPath + "/VersionMD5_android.xml";
-        FileInfo t = new FileInfo(locPath);
-        if (!t.Exists) {
+        FileInfo locFile = new FileInfo(locPath);
+        if (!locFile.Exists) {
             WWW xml_w = new WWW(xmlUrl + "?v=" + DateTime.Now.ToString("yyyymmddhhmmss"));
             yield return xml_w;
             ToolSingleManager.WriteFileToLocalPath(Application.persistentDataPath, "file", fileName, xml_w);
@@ -158,20 +158,20 @@ public class DownLoadManager : MonoBehaviour
         List<JsonFileInfo> net_json_list = new List<JsonFileInfo>();
         Debug.LogFormat("dir name {0}", net_parm["DirectionName"].ToString());
         JsonData parm_net = net_parm["FileListAndroid"];
-        foreach (JsonData f in parm_net)
+        foreach (JsonData entry in parm_net)
         {
-            JsonFileInfo g = new JsonFileInfo();
-            g.name = f["name"].ToString();
-            g.time = f["time"].ToString();
-            g.type = f["type"].ToString();
-            g.dirName = net_parm["DirectionName"].ToString();
-            g.data = f["data"].ToString();
-            if (!StaysInDataPath(g.dirName, g.name))
+            JsonFileInfo fileInfo = new JsonFileInfo();
+            fileInfo.name = entry["name"].ToString();
+            fileInfo.time = entry["time"].ToString();
+            fileInfo.type = entry["type"].ToString();
+            fileInfo.dirName = net_parm["DirectionName"].ToString();
+            fileInfo.data = entry["data"].ToString();
+            if (!StaysInDataPath(fileInfo.dirName, fileInfo.name))
             {
-                Debug.LogFormat("skip file {0} in {1}", g.name, g.dirName);
+                Debug.LogFormat("skip file {0} in {1}", fileInfo.name, fileInfo.dirName);
                 continue;
             }
-            net_json_list.Add(g);
+            net_json_list.Add(fileInfo);
         }
         FileInfo json = new FileInfo(jsonfilePath);
         if (json.Exists)
@@ -182,15 +182,15 @@ public class DownLoadManager : MonoBehaviour
             JsonData local_parm = JsonMapper.ToObject(json_str);
             List<JsonFileInfo> loc_json_list = new List<JsonFileInfo>();
             JsonData parm_loc = local_parm["FileListAndroid"];
-            foreach (JsonData f in parm_loc)
+            foreach (JsonData entry in parm_loc)
             {
-                JsonFileInfo g = new JsonFileInfo();
-                g.name = f["name"].ToString();
-                g.time = f["time"].ToString();
-                g.type = f["type"].ToString();
-                g.data = f["data"].ToString();
-                g.dirName = net_parm["DirectionName"].ToString();
-                loc_json_list.Add(g);
+                JsonFileInfo fileInfo = new JsonFileInfo();
+                fileInfo.name = entry["name"].ToString();
+                fileInfo.time = entry["time"].ToString();
+                fileInfo.type = entry["type"].ToString();
+                fileInfo.data = entry["data"].ToString();
+                fileInfo.dirName = net_parm["DirectionName"].ToString();
+                loc_json_list.Add(fileInfo);
             }
 
             List<JsonFileInfo> dealFileInfo = new List<JsonFileInfo>();
@@ -415,16 +415,16 @@ public class DownLoadManager : MonoBehaviour
                 if (GloabalDataManager.instance_Lua_UI_GO != null)
                 {
                     GloabalDataManager.instance_Lua_UI_GO.SetActive(true);
-                    InLuaJection joction = new InLuaJection();
-                    joction.obj_name = GloabalDataManager.instance_Lua_UI_GO.name;
-                    joction.obj_value = GloabalDataManager.instance_Lua_UI_GO;
-                    XluaSingler.Instance.AddTargetObj(joction);
+                    InLuaJection uiInjection = new InLuaJection();
+                    uiInjection.obj_name = GloabalDataManager.instance_Lua_UI_GO.name;
+                    uiInjection.obj_value = GloabalDataManager.instance_Lua_UI_GO;
+                    XluaSingler.Instance.AddTargetObj(uiInjection);
                 }
 
-                InLuaJection joction2 = new InLuaJection();
-                joction2.obj_name = GloabalDataManager.instance_Qr_Track_GO.name;
-                joction2.obj_value = GloabalDataManager.instance_Qr_Track_GO;
-                XluaSingler.Instance.AddTargetObj(joction2);
+                InLuaJection modelInjection = new InLuaJection();
+                modelInjection.obj_name = GloabalDataManager.instance_Qr_Track_GO.name;
+                modelInjection.obj_value = GloabalDataManager.instance_Qr_Track_GO;
+                XluaSingler.Instance.AddTargetObj(modelInjection);
 
                 XluaSingler.Instance.loadLuaFileLogicl(jsonFileinfo.dirName);
             }
@@ -461,15 +461,15 @@ public class DownLoadManager : MonoBehaviour
             if (GloabalDataManager.instance_Lua_UI_GO != null)
             {
                 GloabalDataManager.instance_Lua_UI_GO.SetActive(true);
-                InLuaJection joction = new InLuaJection();
-                joction.obj_name = GloabalDataManager.instance_Lua_UI_GO.name;
-                joction.obj_value = GloabalDataManager.instance_Lua_UI_GO;
-                XluaSingler.Instance.AddTargetObj(joction);
+                InLuaJection uiInjection = new InLuaJection();
+                uiInjection.obj_name = GloabalDataManager.instance_Lua_UI_GO.name;
+                uiInjection.obj_value = GloabalDataManager.instance_Lua_UI_GO;
+                XluaSingler.Instance.AddTargetObj(uiInjection);
             }
-            InLuaJection joction2 = new InLuaJection();
-            joction2.obj_name = GloabalDataManager.instance_Qr_Track_GO.name;
-            joction2.obj_value = GloabalDataManager.instance_Qr_Track_GO;
-            XluaSingler.Instance.AddTargetObj(joction2);
+            InLuaJection modelInjection = new InLuaJection();
+            modelInjection.obj_name = GloabalDataManager.instance_Qr_Track_GO.name;
+            modelInjection.obj_value = GloabalDataManager.instance_Qr_Track_GO;
+            XluaSingler.Instance.AddTargetObj(modelInjection);
             XluaSingler.Instance.loadLuaFileLogicl(jsonFileinfo.dirName);
         }
         TTUIPage.ClosePage<DownLoadingBarPage>();
@@ -571,12 +571,12 @@ public class DownLoadManager : MonoBehaviour
         string fileName = "VersionMD5_android.xml";
         string xmlUrl = net_url + fileName;
         string locPath = Application.persistentDataPath + "/VersionMD5_android.xml";
-        FileInfo t = new FileInfo(locPath);
+        FileInfo locFile = new FileInfo(locPath);
         bool bundleDownloadFailed = false;
         baseInfo.FailDownloadCallback += () => { bundleDownloadFailed = true; };
         WWW xml_w = new WWW(xmlUrl + "?v=" + DateTime.Now.ToString("yyyymmddhhmmss"));
         yield return xml_w;
-        if (t.Exists)
+        if (locFile.Exists)
         {
             Dictionary<string, List<string>> locDic = ToolSingleManager.ReadMD5File();
             Dictionary<string, List<string>> netDic = ToolSingleManager.ReadMD5File(xml_w.bytes);

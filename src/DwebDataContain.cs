@@ -40,7 +40,7 @@ public class FourDwebItem
     /// <summary>
     /// The bool overload selects the parser that also drops entries without a modeluuid.
     /// </summary>
-    public FourDwebItem(string webText, Action call, bool dd)
+    public FourDwebItem(string webText, Action call, bool dropWithoutUuid)
     {
         this._callback = call;
         ProcessingTypeWebTextNew(webText);

@@ -72,23 +72,23 @@ public class MultyLoadDataSet
         {
             if (dataSet.Contains(current.Trackable))
             {
-                GameObject dug = current.gameObject;
+                GameObject targetObj = current.gameObject;
                 // Renaming to the trackable name makes the GameObject name equal the target
                 // name, which name-based matching relies on.
-                dug.name = current.TrackableName;
+                targetObj.name = current.TrackableName;
                 // Each component is added only when missing, so loading a set again does not
                 // duplicate handlers.
-                if (dug.GetComponent<MelroliaImageTrackableEventHandler>() == null)
+                if (targetObj.GetComponent<MelroliaImageTrackableEventHandler>() == null)
                 {
-                    dug.AddComponent<MelroliaImageTrackableEventHandler>();
+                    targetObj.AddComponent<MelroliaImageTrackableEventHandler>();
                 }
-                if (dug.GetComponent<TurnOffBehaviour>() == null)
+                if (targetObj.GetComponent<TurnOffBehaviour>() == null)
                 {
-                    dug.AddComponent<TurnOffBehaviour>();
+                    targetObj.AddComponent<TurnOffBehaviour>();
                 }
-                if (dug.GetComponent<TrackImageListenner>() == null)
+                if (targetObj.GetComponent<TrackImageListenner>() == null)
                 {
-                    dug.AddComponent<TrackImageListenner>();
+                    targetObj.AddComponent<TrackImageListenner>();
                 }
             }
         }

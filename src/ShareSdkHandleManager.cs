@@ -142,9 +142,9 @@ public class ShareSdkHandleManager : MonoBehaviour {
                 UnityEngine.Debug.LogFormat("thumbnail  {0}   view_url  {1}", thumbnailUrl, view_url);
             }
 
-            // wxContent is only a container. WeChat and QQ each get their own customised content
+            // content is only a container. WeChat and QQ each get their own customised content
             // through SetShareContentCustomize.
-            ShareContent wxContent = new ShareContent();
+            ShareContent content = new ShareContent();
             ShareContent wx_friend = new ShareContent();
             wx_friend.SetText("快来看看我在4Dweb里的精彩展示吧！");
             wx_friend.SetImageUrl(thumbnailUrl);
@@ -155,24 +155,24 @@ public class ShareSdkHandleManager : MonoBehaviour {
             wx_friend.SetUrl(view_url);
             wx_friend.SetComment("描述");
             wx_friend.SetShareType(ContentType.Webpage);
-            wxContent.SetShareContentCustomize(PlatformType.WeChat, wx_friend);
+            content.SetShareContentCustomize(PlatformType.WeChat, wx_friend);
 
-            ShareContent wxTlContent = new ShareContent();
-            wxTlContent.SetText("快来看看我在4Dweb里的精彩展示吧！");
-            wxTlContent.SetImageUrl(thumbnailUrl);
-            wxTlContent.SetTitle("4Dweb your models universe ");
-            wxTlContent.SetTitleUrl(view_url);
-            wxTlContent.SetSite("4Dweb");
-            wxTlContent.SetSiteUrl(view_url);
-            wxTlContent.SetUrl(view_url);
-            wxTlContent.SetComment("描述");
-            wxTlContent.SetShareType(ContentType.Webpage);
-            wxContent.SetShareContentCustomize(PlatformType.QQ, wxTlContent);
+            ShareContent qq_friend = new ShareContent();
+            qq_friend.SetText("快来看看我在4Dweb里的精彩展示吧！");
+            qq_friend.SetImageUrl(thumbnailUrl);
+            qq_friend.SetTitle("4Dweb your models universe ");
+            qq_friend.SetTitleUrl(view_url);
+            qq_friend.SetSite("4Dweb");
+            qq_friend.SetSiteUrl(view_url);
+            qq_friend.SetUrl(view_url);
+            qq_friend.SetComment("描述");
+            qq_friend.SetShareType(ContentType.Webpage);
+            content.SetShareContentCustomize(PlatformType.QQ, qq_friend);
 
-            ssdk.ShowPlatformList(null, wxContent, 100, 100);
+            ssdk.ShowPlatformList(null, content, 100, 100);
         }
         else {
-            ShareContent qqContent = new ShareContent();
+            ShareContent content = new ShareContent();
             ShareContent wx_friend = new ShareContent();
             wx_friend.SetText("快来看看我在4Dweb里的精彩展示吧！");
             wx_friend.SetImageUrl("http://cdn.modelweb.example/4Dweb_Logo.png");
@@ -183,21 +183,21 @@ public class ShareSdkHandleManager : MonoBehaviour {
             wx_friend.SetUrl("http://www.modelweb.example/");
             wx_friend.SetComment("描述");
             wx_friend.SetShareType(ContentType.Webpage);
-            qqContent.SetShareContentCustomize(PlatformType.WeChat, wx_friend);
+            content.SetShareContentCustomize(PlatformType.WeChat, wx_friend);
 
-            ShareContent qqzoone = new ShareContent();
-            qqzoone.SetText("快来看看我在4Dweb里的精彩展示吧！");
-            qqzoone.SetImageUrl("http://cdn.modelweb.example/4Dweb_Logo.png");
-            qqzoone.SetTitle("4Dweb your models universe ");
-            qqzoone.SetTitleUrl("http://www.modelweb.example/");
-            qqzoone.SetSite("4Dweb");
-            qqzoone.SetSiteUrl("http://www.modelweb.example/");
-            qqzoone.SetUrl("http://www.modelweb.example/");
-            qqzoone.SetComment("描述");
-            qqzoone.SetShareType(ContentType.Webpage);
-            qqContent.SetShareContentCustomize(PlatformType.QQ, qqzoone);
+            ShareContent qq_friend = new ShareContent();
+            qq_friend.SetText("快来看看我在4Dweb里的精彩展示吧！");
+            qq_friend.SetImageUrl("http://cdn.modelweb.example/4Dweb_Logo.png");
+            qq_friend.SetTitle("4Dweb your models universe ");
+            qq_friend.SetTitleUrl("http://www.modelweb.example/");
+            qq_friend.SetSite("4Dweb");
+            qq_friend.SetSiteUrl("http://www.modelweb.example/");
+            qq_friend.SetUrl("http://www.modelweb.example/");
+            qq_friend.SetComment("描述");
+            qq_friend.SetShareType(ContentType.Webpage);
+            content.SetShareContentCustomize(PlatformType.QQ, qq_friend);
 
-            ssdk.ShowPlatformList(null, qqContent, 100, 100);
+            ssdk.ShowPlatformList(null, content, 100, 100);
         }
 
     }

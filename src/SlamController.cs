@@ -239,23 +239,23 @@ public class SlamController : MonoBehaviour {
     {
         _inShadowPlane.SetActive(true);
         _inShadowCam.gameObject.SetActive(true);
-        var sacle_tep_x = GloabalDataManager.instance_Qr_code_GO.transform.localScale.x;
-        var temps_scale = GloabalDataManager.instance_Qr_code_GO.transform.GetChild(0).GetChild(0).localScale.x;
-        var inGo_localosition_y = GloabalDataManager.instance_Qr_code_GO.transform.GetChild(0).GetChild(0).localPosition.y;
+        var modelScale = GloabalDataManager.instance_Qr_code_GO.transform.localScale.x;
+        var childScale = GloabalDataManager.instance_Qr_code_GO.transform.GetChild(0).GetChild(0).localScale.x;
+        var childLocalY = GloabalDataManager.instance_Qr_code_GO.transform.GetChild(0).GetChild(0).localPosition.y;
 
         // Shadow camera view grows linearly with model scale: scale 2 gives an orthographic size
         // of 240.
-        _inShadowCam.orthographicSize = (sacle_tep_x * 120);
+        _inShadowCam.orthographicSize = (modelScale * 120);
         // isChangAsixX selects whether the height offset goes on local Z or local Y.
         if (isChangAsixX)
         {
             // The offset is the child's local Y divided by the child scale; the two model-scale
             // factors cancel, so for Y 50 and child scale 2 the result is 25.
-            _inShadowCam.transform.localPosition = new Vector3(0, 0, (inGo_localosition_y / (temps_scale * sacle_tep_x)) * (sacle_tep_x));
+            _inShadowCam.transform.localPosition = new Vector3(0, 0, (childLocalY / (childScale * modelScale)) * (modelScale));
         }
         else
         {
-            _inShadowCam.transform.localPosition = new Vector3(0, (inGo_localosition_y / (temps_scale * sacle_tep_x)) * (sacle_tep_x), 0);
+            _inShadowCam.transform.localPosition = new Vector3(0, (childLocalY / (childScale * modelScale)) * (modelScale), 0);
         }
 
     }

@@ -99,17 +99,17 @@ public class ToolSingleManager
 
     public static string CreateDirectory(string mainpath_str, string dicname)
     {
-        string fiotr_path = mainpath_str + "/" + dicname;
+        string folder_path = mainpath_str + "/" + dicname;
 
-        if (!Directory.Exists(fiotr_path))
+        if (!Directory.Exists(folder_path))
         {
-            Directory.CreateDirectory(fiotr_path);
+            Directory.CreateDirectory(folder_path);
 
-            return fiotr_path;
+            return folder_path;
         }
-        else if (Directory.Exists(fiotr_path))
+        else if (Directory.Exists(folder_path))
         {
-            return fiotr_path;
+            return folder_path;
         }
         return string.Empty;
     }

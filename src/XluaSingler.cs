@@ -143,11 +143,11 @@ public class XluaSingler : MonoBehaviour
         byte[] fileData = CustomLoaderMethod(luaFileName);
 
         // A missing lua file runs as an empty script.
-        var sc = Encoding.UTF8.GetString(fileData ?? new byte[0]);
+        var luaText = Encoding.UTF8.GetString(fileData ?? new byte[0]);
 
-        Debug.LogFormat("!!!!! lua value = {0}", sc);
+        Debug.LogFormat("!!!!! lua value = {0}", luaText);
         //执行lua代码文本，之后取出其中的start、update、ondestroy函数
-        luaEnv.DoString(sc, "XluaSingler", scriptEnv);
+        luaEnv.DoString(luaText, "XluaSingler", scriptEnv);
 
         scriptEnv.Get("start", out luaStart);
         scriptEnv.Get("update", out luaUpdate);
@@ -178,11 +178,11 @@ public class XluaSingler : MonoBehaviour
         WWW wwwRes = new WWW(path);
         yield return wwwRes;
 
-        GameObject pp = GameObject.Find(goName);
+        GameObject soundObj = GameObject.Find(goName);
 
-        AudioSource sse = pp.AddComponent<AudioSource>();
+        AudioSource source = soundObj.AddComponent<AudioSource>();
 
-        sse.clip = wwwRes.GetAudioClip();
+        source.clip = wwwRes.GetAudioClip();
 
 		wwwRes.Dispose();
     }

@@ -14,7 +14,7 @@ public class hat : MonoBehaviour {
     private Button[] btn;
     private GameObject menu;
     private Button root;
-    private bool Icon = false;
+    private bool isMenuOpen = false;
 
 	// Use this for initialization
 	void Start () {
@@ -65,7 +65,7 @@ public class hat : MonoBehaviour {
 
     public void rootClick()
     {
-        Icon = !Icon;
+        isMenuOpen = !isMenuOpen;
 
 
         
@@ -73,7 +73,7 @@ public class hat : MonoBehaviour {
         // Stops any scaling still running so two cannot work on the menu at once.
         StopAllCoroutines();
 
-        StartCoroutine(doscale(Icon));
+        StartCoroutine(doscale(isMenuOpen));
     }
 
     IEnumerator doscale(bool b)

@@ -37,8 +37,8 @@ public class AboutUsView : TTUIPage ,InitUiInterface{
         #region ————  按钮视图区 ————
         public void InitUI()
         {
-            GameObject btn_1 = GetBtnObj("Back_btn");
-            btn_1.GetComponent<Button>().onClick.AddListener(OnClickBackBtn);
+            GameObject back_btn = GetBtnObj("Back_btn");
+            back_btn.GetComponent<Button>().onClick.AddListener(OnClickBackBtn);
 
         }
 

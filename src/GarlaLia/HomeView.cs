@@ -312,14 +312,14 @@ namespace GarlaLia
                 return 1;
             }
 
-            FourDwebItem d = new FourDwebItem(url_web_json_value , () =>
+            FourDwebItem webItem = new FourDwebItem(url_web_json_value , () =>
                 {
                     return;
                 },true);
 
             if(GloabalDataManager.WebDataMarkerDic.ContainsKey(_modelDataType))
             {
-                GloabalDataManager.WebDataMarkerDic[_modelDataType].ReadNetData(d, () =>
+                GloabalDataManager.WebDataMarkerDic[_modelDataType].ReadNetData(webItem, () =>
                 {
                     return;
                 },webPage);
@@ -327,7 +327,7 @@ namespace GarlaLia
             else
             {
                 DwebDataContain GetDataFromWebTask_listData = new DwebDataContain();
-                GetDataFromWebTask_listData.ReadNetData(d, () =>
+                GetDataFromWebTask_listData.ReadNetData(webItem, () =>
                 {
                     return;
                 },webPage);

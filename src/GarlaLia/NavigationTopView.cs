@@ -42,12 +42,12 @@ namespace GarlaLia {
             GameObject Net_Img = GetBtnObj("SigNet_Img");
             GameObject Wifi_Img = GetBtnObj("SigWifi_Img");
             GameObject Err_Img = GetBtnObj("SigErr_Img");
-            Text str_Txt = GetBtnObj("TimeText").GetComponent<Text>();
+            Text Time_Txt = GetBtnObj("TimeText").GetComponent<Text>();
             Text Ele_Txt = GetBtnObj("Electric_Img/ElectricText").GetComponent<Text>();
             Image Ele_Img = GetBtnObj("Electric_Img/ElectricBar").GetComponent<Image>();
 
             // The status images and texts are handed to AppUIManager, which updates them.
-            AppUIManager.Instance.InitDevicedInfo(Net_Img, Wifi_Img, Err_Img, str_Txt, Ele_Txt, Ele_Img);
+            AppUIManager.Instance.InitDevicedInfo(Net_Img, Wifi_Img, Err_Img, Time_Txt, Ele_Txt, Ele_Img);
         }
     }
 }

@@ -23,11 +23,11 @@ namespace Vuforia
 
         public void OnTrackingLost()
         {
-            Renderer[] componentsInChildren = GetComponentsInChildren<Renderer>(true);
+            Renderer[] renderers = GetComponentsInChildren<Renderer>(true);
             Collider[] colliders = GetComponentsInChildren<Collider>(true);
-            foreach (Renderer rendererComponent in componentsInChildren)
+            foreach (Renderer renderer in renderers)
             {
-                rendererComponent.enabled = false;
+                renderer.enabled = false;
             }
             foreach (Collider collider in colliders)
             {
@@ -112,20 +112,20 @@ namespace Vuforia
             }
             if ((GloabalDataManager.instance_Qr_code_GO != null) || (GloabalDataManager.instance_Qr_Track_GO != null))
             {
-                ShowModleController component;
+                ShowModleController showModleController;
                 if (GloabalDataManager.instance_Qr_code_GO != null)
                 {
-                    component = GloabalDataManager.instance_Qr_code_GO.GetComponent<ShowModleController>();
+                    showModleController = GloabalDataManager.instance_Qr_code_GO.GetComponent<ShowModleController>();
                 }
                 else
                 {
-                    component = GloabalDataManager.instance_Qr_Track_GO.GetComponent<ShowModleController>();
+                    showModleController = GloabalDataManager.instance_Qr_Track_GO.GetComponent<ShowModleController>();
                 }
                 isCatchModle = true;
                 // Setting this shared flag ends a running TimeCalculatelose early, so a quick
                 // re-find cancels the camera reset.
                 GloabalDataManager.isCatchQrImagOrTargetImg = true;
-                component.MoveModleToStartPos();
+                showModleController.MoveModleToStartPos();
             }
             VuforiaController.Instance.ReFoundImgTarget();
             Debug.LogFormat("this name {0} gameobejct is found", gameObject.name);
