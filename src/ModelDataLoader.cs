@@ -261,7 +261,7 @@ public class ModelDataLoader : MonoBehaviour
             }
         }
 
-        var scale_value = _modelShowType == ModelDataShowType.Vuforia ? ReturnScaleSizeBounds(target) : ReturnScaleSizeBounds(target) * 4;
+        var scale_value = _modelShowType == ModelDataShowType.Vuforia ? ReturnScaleSizeBounds(target) : ReturnScaleSizeBounds(target) * GloabalDataManager.modle_ScaleSize;
 
         target.transform.localScale = new Vector3(scale_value, scale_value, scale_value);
         target.transform.position = new Vector3(0, target.transform.position.y * scale_value, 0);
